@@ -1,4 +1,5 @@
 using UnityEngine;
+using IceEngine.Timer;
 
 public class AchievementPopup : BasePopupUI
 {
@@ -6,7 +7,7 @@ public class AchievementPopup : BasePopupUI
     // Use this for initialization
     void Start()
     {
-        this.Show(0);
+        enabled = false;
     }
 
 
@@ -58,17 +59,17 @@ public class AchievementPopup : BasePopupUI
                 switch (idx)
                 {
                     case 0:
-                        SoundManager.PlaySound((int)SoundType.ST_achv_first, -1f, false, 0f);
+                        SoundManager.PlaySound((int)Global.GAME_SOUND.headshot, -1f, false, 0f);
                         break;
                     case 5:
                     case 6:
-                        SoundManager.PlaySound((int)SoundType.ST_achv_continus, -1f, false, 0f);
+                        SoundManager.PlaySound((int)Global.GAME_SOUND.monsterkill, -1f, false, 0f);
                         break;
                     case 4:
-                        SoundManager.PlaySound((int)SoundType.ST_achv_distance, -1f, false, 0f);
+                        SoundManager.PlaySound((int)Global.GAME_SOUND.godlike, -1f, false, 0f);
                         break;
                     default:
-                        SoundManager.PlaySound((int)SoundType.ST_achv_normal, -1f, false, 0f);
+                        SoundManager.PlaySound((int)Global.GAME_SOUND.achieve, -1f, false, 0f);
                         break;
                 }
 

@@ -38,7 +38,7 @@ public class BuyItemDlg : ConfirmDlg
                 Hide();
                 // Hide only starts the closing animation; this notification goes out before the
                 // dialog is actually removed.
-                Facade.Instance.SendNotification(NotificationKey.MPPZ_BG_SH);
+                Facade.Instance.SendNotification(Notifications.RESUME_GAME);
                 break;
         }
     }

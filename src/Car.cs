@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using IceEngine.Utils;
+using IceEngine.Timer;
 using CommonEnum;
 
 public abstract class Car : MonoBehaviour
@@ -839,7 +840,7 @@ public abstract class Car : MonoBehaviour
             expo.name = "FX_EXPO";
         }
 
-        SoundManager.PlaySound((int)SOUND_TYPE.Expo);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.expo);
     }
 
     protected void ShowFireFx(int num)
@@ -928,7 +929,7 @@ public abstract class Car : MonoBehaviour
         {
             ShootFxEnable = true;
         }
-        SoundManager.PlaySound((int)SOUND_TYPE.Bullet);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.shoot);
         lastShootTime = now;
     }
 

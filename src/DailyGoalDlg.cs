@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections;
 using IceEngine.Patterns;
 using IceEngine.Utils;
+using IceEngine.Timer;
 
 
 /// <summary>
@@ -30,7 +31,7 @@ public class DailyGoalDlg : ConfirmDlg
             // Pauses the countdown while the app is out of focus and resumes it on return.
             if (timer != null)
                 timer.Resume();
-            Facade.Instance.SendNotification(NotificationKey.MPPZ_BG_SH);
+            Facade.Instance.SendNotification(Notifications.RESUME_GAME);
         }
         else if (timer != null)
             timer.Pause();
@@ -141,7 +142,7 @@ public class DailyGoalDlg : ConfirmDlg
         base.RemoveSelf();
         if (isComplete)
         {
-            Facade.Instance.SendNotification(NotificationKey.SET_REWARDS_SP);
+            Facade.Instance.SendNotification(Notifications.GAME_RESULT);
         }
         else
         {

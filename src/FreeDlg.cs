@@ -37,7 +37,7 @@ public class FreeDlg : ConfirmDlg {
                     LocalDB.gold += 1000;
                     // Gold is added to storage first; the notification carries the same 1000 so
                     // the display can update.
-                    Facade.Instance.SendNotification(NotificationKey.UPDATE_SCORE_GOLD, 1000);
+                    Facade.Instance.SendNotification(Notifications.UPDATE_GOLD, 1000);
                     // Switching to Checked right away keeps the button state in step with the
                     // stored flag without reopening.
                     enableBtn(FacebookBtn,false);
@@ -49,7 +49,7 @@ public class FreeDlg : ConfirmDlg {
                 {
                     LocalDB.ClickTwitter = true;
                     LocalDB.gold += 1000;
-                    Facade.Instance.SendNotification(NotificationKey.UPDATE_SCORE_GOLD, 1000);
+                    Facade.Instance.SendNotification(Notifications.UPDATE_GOLD, 1000);
                     enableBtn(TwitterBtn, false);
                 }
                 break;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJsonX;
+using LitJson;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
 
@@ -63,8 +63,8 @@ public sealed class LocalDB  {
             first = PlayerPrefs.GetInt(FIRST, 0);
             _hasInit = true;
             _selectCar = PlayerPrefs.GetInt(SELECT_CAR, 0);
-            // Falls back to car 0 when the stored index's bit is not set in the unlock mask.
-            _selectCar = ((1 << _selectCar) & unlockCar) != 0 ? _selectCar : 0; //默认选中第一辆车
+            // Falls back to car 0 when the stored car n's bit n-1 is not set in the unlock mask.
+            _selectCar = ((1 << (_selectCar - 1)) & unlockCar) != 0 ? _selectCar : 0; //默认选中第一辆车
             
             string jsonStr = PlayerPrefs.GetString(ACHIEVEMENT, null);
             // The saved form is one digit and a bar per entry, so 20 entries of "0|" make 40

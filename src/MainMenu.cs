@@ -4,6 +4,7 @@ using UnityEngine;
 using IceEngine.Utils;
 using IceEngine.Patterns;
 using IceEngine.Interfaces;
+using IceEngine.Timer;
 using IceMediator;
 using Random = UnityEngine.Random;
 /// <summary>
@@ -85,6 +86,8 @@ public class MainMenu : BaseUI
 			FacadeListener.GetFreeGoldSuccessEvent -= GetFreeCoin;
 			FacadeListener.GetFreeGoldSuccessEvent += GetFreeCoin;	
 		}
+		FacadeListener.PaymentSuccessEvent -= OnPaymentSuccess;
+		FacadeListener.PaymentSuccessEvent += OnPaymentSuccess;
 		
 		Application.targetFrameRate = 60;
 		ShowBanner();
@@ -257,7 +260,7 @@ public class MainMenu : BaseUI
 	private void OnClick()
 	{
 		IFacade facade = Facade.Instance;
-		SoundManager.PlaySound(Sound.BUTTON);
+		SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.click);
 		Facade.Instance.SendNotification(Notifications.HIDE_HAND);
         GameObject obj = UICamera.lastHit.collider.gameObject;
         switch (obj.name)

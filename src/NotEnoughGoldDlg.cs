@@ -1,4 +1,5 @@
 using IceEngine.Utils;
+using IceEngine.Timer;
 using UnityEngine;
 
 

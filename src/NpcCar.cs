@@ -94,21 +94,21 @@ public class NpcCar : Car
 	public void UseItem(int id){
 		int snd = 6;		//magic num
 		switch(id){
-			case Item.Land_Mine:
+			case Global.ITEM_LAND_MINE:
 				if(_state != SB_STRIKE){
 					snd = 14;
 					Random.seed ++;
 					HP = _hp - Game.Instance.LANDMINE_POWER * Random.Range(0.3f, 0.6f);
 				}
 				break;
-			case Item.Star_Mine:
+			case Global.ITEM_STAR_BOMB:
 				if(_state != SB_STRIKE){
 					snd = 14;
 					HP = _hp - Game.Instance.STARBOMB_POWER * Random.Range(0.25f, 0.5f);
 				}								
 				break;
-			case Item.Biu:
-			case Item.OverTake:			
+			case Global.ITEM_BLOCK_LINE1:
+			case Global.ITEM_BLOCK_LINE2:			
 				if(_state != SB_STRIKE){
 					state = SB_ESCAPE;			
 								
@@ -146,26 +146,26 @@ public class NpcCar : Car
 				gui.SetScore((int)Global.SCORE);
 			}	
 			
-			if(LocalDB.IsAchievementNotReached(LocalDB.ACH_FIRST_KILL))
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, LocalDB.ACH_FIRST_KILL);
+			if(LocalDB.IsAchievementNotReached(Global.AT_FIRST_BLOOD))
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_FIRST_BLOOD);
 			
 			// KilledNum persists across rounds; exact equality means each milestone notification
 			// fires once, at the kill that reaches it.
 			int totalnum = ++LocalDB.KilledNum;
 			if(totalnum == Global.ACHIEVEMENT_NUM[4])
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 4);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 4);
 			else if(totalnum == Global.ACHIEVEMENT_NUM[3])
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 3);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 3);
 			else if(totalnum == Global.ACHIEVEMENT_NUM[2])
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 2);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 2);
 			else if(totalnum == Global.ACHIEVEMENT_NUM[1]){
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 1);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 1);
 			}
 			
 			if(++LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[6])
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 6);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 6);
 			else if(LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[5])
-				Facade.Instance.SendNotification(Notification.ACH_CHECK, 5);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 5);
 		}
 	}
 
@@ -196,7 +196,7 @@ public class NpcCar : Car
 		if(bombFace != null){
 			bombFace.gameObject.active = false;
 		}		
-		Item bomb = Game.Instance.GenerateItem(Item.Star_Mine);
+		Item bomb = Game.Instance.GenerateItem(Global.ITEM_STAR_BOMB);
 		
 		if(bomb != null){
 			Rigidbody rb = bomb.GetComponent<Rigidbody>();
@@ -262,7 +262,7 @@ public class NpcCar : Car
 		base.DoNormal();
 			
 		Vector3 selfPos = trans.position;
-		BackgroundScene curSc = CurScene;
+		Scene curSc = CurScene;
 		Vector3 playerPos = player.trans.position;
 		Vector3 p2self = selfPos - playerPos;		
 		// l is positive when this car is ahead of the player along the road direction and negative

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using IceEngine.Utils;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
+using IceEngine.Timer;
 
 public class PlayerCar : Car
 {
@@ -63,7 +64,7 @@ public class PlayerCar : Car
 		
 		Vector3 currMousePosition = Input.mousePosition;
 		
-		if (_state == STATE.NORMAL || _state == STATE.SCROLL)
+		if (_state == Car.ST_NORMAL || _state == Car.ST_HURT)
 		{
 			if (mouseDown)
 			{
@@ -412,7 +413,7 @@ public class PlayerCar : Car
 				// The speed tween is killed before going back to NORMAL, so it cannot keep setting
 				// speed after the boost.
 				Go.killAllTweensWithTarget(this);
-				this.state = STATE.NORMAL;
+				this.state = Car.ST_NORMAL;
 			}
 			else
 			{
@@ -434,7 +435,7 @@ public class PlayerCar : Car
 			}
 			else
 			{
-				this.state = STATE.NORMAL;
+				this.state = Car.ST_NORMAL;
 			}
 			
 			base.DoNormal();
@@ -653,7 +654,7 @@ public class PlayerCar : Car
 				{
 					float ratio = 0;
 				
-					if (CurScene.dir == CommonEnum.DIR.FRONT || CurScene.dir == CommonEnum.DIR.DOWN)
+					if (CurScene.dir == CommonEnum.DIR.UP || CurScene.dir == CommonEnum.DIR.DOWN)
 					{
 						// Damage scales with how squarely the car hits along the road direction; a
 						// head-on normal of 1 gives ratio 20.
@@ -676,7 +677,7 @@ public class PlayerCar : Car
 						{
 							// In NORMAL both cars take damage. In high speed only the NPC does,
 							// four times its own mass times the impact speed.
-							if (_state == STATE.NORMAL)
+							if (_state == Car.ST_NORMAL)
 							{
 								targetCar.HP -= _rigid.mass * mt * 0.4f;
 								HP -= targetCar.rigidbody.mass * mt * 0.3f;
@@ -746,7 +747,7 @@ public class PlayerCar : Car
 		Vector3 dis = camPos - carPos;
 		
 		float rate = 0.08f;
-		if (CurScene.dir == CommonEnum.DIR.FRONT || CurScene.dir == CommonEnum.DIR.DOWN)
+		if (CurScene.dir == CommonEnum.DIR.UP || CurScene.dir == CommonEnum.DIR.DOWN)
 		{
 			// The sideways follow step grows with the lag, e.g. a lag of 2 at a 0.02 s step gives
 			// 0.08 + 0.04 = 0.12. It snaps to the car once within that step.
@@ -763,7 +764,7 @@ public class PlayerCar : Car
 			{
 				camPos.x = carPos.x;
 			}
-			if (CurScene.dir == CommonEnum.DIR.FRONT)
+			if (CurScene.dir == CommonEnum.DIR.UP)
 			{
 				camPos.z = carPos.z + cam_dis;
 			}
@@ -822,12 +823,12 @@ public class PlayerCar : Car
 		Vector3 camPos = cam_trans.position;
 		Vector3 carPos = trans.position + new Vector3(0, cam_origin_height, 0);
 		
-		if (CurScene.dir == CommonEnum.DIR.FRONT || CurScene.dir == CommonEnum.DIR.DOWN)
+		if (CurScene.dir == CommonEnum.DIR.UP || CurScene.dir == CommonEnum.DIR.DOWN)
 		{
 			camPos.x = carPos.x;
 			camPos.y = carPos.y;
 			
-			if (CurScene.dir == CommonEnum.DIR.FRONT)
+			if (CurScene.dir == CommonEnum.DIR.UP)
 			{
 				camPos.z = carPos.z + cam_origin_dis;
 			}
@@ -879,7 +880,7 @@ public class PlayerCar : Car
 			GameUI.Instance.AddGold(10);
 			break;
 		case 7:
-			if (_state == STATE.NORMAL && !hasShield)
+			if (_state == Car.ST_NORMAL && !hasShield)
 			{
 				soundIndex = 14;
 				Random.seed ++;
@@ -889,7 +890,7 @@ public class PlayerCar : Car
 			}
 			break;
 		case 8:
-			if (_state == STATE.NORMAL && !hasShield)
+			if (_state == Car.ST_NORMAL && !hasShield)
 			{
 				soundIndex = 14;
 				HP = _hp - Game.Instance.STARBOMB_POWER * (Random.Range(0.8f,1.2f)) * Mathf.Lerp (1f, 2f, Global.GAME_LEVEL_RATE);//设置点*(随机范围为0.8~1.2)*(游戏程度的百分比float变化数值从1.0的攻击力变到2.0)
@@ -898,15 +899,15 @@ public class PlayerCar : Car
 		
 		case 9:
 		case 10:
-			if (_state == STATE.NORMAL && !hasShield)
+			if (_state == Car.ST_NORMAL && !hasShield)
 			{
 				// Slip items switch to SCROLL so steering stops, slow the car to 40 to 80%, and go
 				// back to NORMAL when the tween finishes.
-				state = STATE.SCROLL;
+				state = Car.ST_HURT;
 				soundIndex = 13;
 				ShowBlueFire(Random.Range(1,4));
 				Go.to(this, 1, new GoTweenConfig().floatProp("Speed", DefaultSpeed * Random.Range(0.4f,0.8f)).onComplete(c => {
-					state = STATE.NORMAL;
+					state = Car.ST_NORMAL;
 				}));
 				HP = _hp - MaxHp * (Random.Range(0.05f, 0.15f));
 			}

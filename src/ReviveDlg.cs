@@ -1,6 +1,7 @@
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
 using IceEngine.Utils;
+using IceEngine.Timer;
 using UnityEngine;
 
 /// <summary>

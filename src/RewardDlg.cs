@@ -2,6 +2,7 @@ using UnityEngine;
 using IceEngine.Utils;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
+using IceEngine.Timer;
 
 /// <summary>
 /// Reward popup: after it opens it rolls the slot, then applies the item it landed on to the player

@@ -96,7 +96,7 @@ public class SelectCarDlg : BaseUI {
 			return;
 		}
 		if(Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Menu)) {
-			Facade.Instance.SendNotification(Napoleon.HIDE_ALL_UI);
+			Facade.Instance.SendNotification(Notifications.BACK_COMMAND);
 		}
 	}
 	
@@ -144,14 +144,14 @@ public class SelectCarDlg : BaseUI {
 				// The previous car must be owned first; because indices are 1-based, this asks
 				// about car selIdx - 1.
 				if(LocalDB.isLocked(selIdx - 1)) {
-					facade.SendNotification(Napoleon.UNAVALIABLE);
+					facade.SendNotification(Notifications.NEED_UNLOCK_PREV);
 					break;
 				}
 				if(LocalDB.gold < Global.CAR_PRICE[selIdx - 1]) {
-					facade.SendNotification(Napoleon.NOTENOUGHGOLD);
+					facade.SendNotification(Notifications.SHOW_NOT_ENOUGH_GOLD);
 				} else if( LocalDB.engine < Global.CAR_ENGINE_NEEDS[selIdx - 1] ||
 						LocalDB.wheel < Global.CAR_WHEEL_NEEDS[selIdx - 1]) {
-					facade.SendNotification(Napoleon.NOTENOUGHSTUFF);
+					facade.SendNotification(Notifications.NEED_MORE_ENGINE_OR_WHEEL);
 				} else {
 					LocalDB.gold -= Global.CAR_PRICE[selIdx - 1];
 					PopupText.Instance.Show("$-" + Global.CAR_PRICE[selIdx - 1], Color.red);
@@ -163,15 +163,15 @@ public class SelectCarDlg : BaseUI {
 					
 					if(selIdx == Global.ACHIEVEMENT_NUM[11]) {
 						if(LocalDB.IsAchievementNotReached(11)) {
-							facade.SendNotification(Napoleon.ADD_ACHIEVEMENT, 11);
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 11);
 						}
 					} else if(selIdx == Global.ACHIEVEMENT_NUM[12]) {
 						if(LocalDB.IsAchievementNotReached(12)) {
-							facade.SendNotification(Napoleon.ADD_ACHIEVEMENT, 12);
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 12);
 						}
 					} else if(selIdx == Global.ACHIEVEMENT_NUM[13]) {
 						if(LocalDB.IsAchievementNotReached(13)) {
-							facade.SendNotification(Napoleon.ADD_ACHIEVEMENT, 13);
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 13);
 						}
 					}
 					
@@ -185,7 +185,7 @@ public class SelectCarDlg : BaseUI {
 				}
 				break;
             case "PlayBtn":
-				facade.SendNotification(Napoleon.PLAY);
+				facade.SendNotification(Notifications.LOAD_GAME);
                 break;
             case "LeftBtn":
 				selectIdx --;
@@ -198,15 +198,15 @@ public class SelectCarDlg : BaseUI {
 				{
 					LocalDB.SetFirst ( 5 );
 				}
-				Facade.Instance.SendNotification(Napoleon.HIDE_HAND);
+				Facade.Instance.SendNotification(Notifications.HIDE_HAND);
 				ShowUpgrade(true);
                 break;
 			case "Shop":
-				Facade.Instance.SendNotification(Napoleon.HIDE_HAND);
-				Facade.Instance.SendNotification(Napoleon.SHOW_SHOP);
+				Facade.Instance.SendNotification(Notifications.HIDE_HAND);
+				Facade.Instance.SendNotification(Notifications.SHOW_SHOP);
 				break;
 			case "Free":
-				facade.SendNotification(Napoleon.FREE);
+				facade.SendNotification(Notifications.SHOW_FREE);
 				break;
         }
     }
@@ -216,7 +216,7 @@ public class SelectCarDlg : BaseUI {
 		if(upgrade.gameObject.active) {
 			ShowUpgrade(false);
 		} else {
-			Facade.Instance.SendNotification(Napoleon.CLOSE);
+			Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
 			base.Hide ();
 		}
 	}
@@ -276,10 +276,10 @@ public class SelectCarDlg : BaseUI {
 				LocalDB.selectCar = value;
 				
 				if(LocalDB.GetFirst ( 5 ) || LocalDB.GetFirst ( 6 )) {
-					Facade.Instance.SendNotification(Napoleon.SHOW_HAND, 5);
+					Facade.Instance.SendNotification(Notifications.SHOW_HAND, 5);
 				}
 			} else {
-				Facade.Instance.SendNotification(Napoleon.HIDE_HAND);
+				Facade.Instance.SendNotification(Notifications.HIDE_HAND);
 			}				
 			
 			CommonUtil.SetActiveRecursively(upgradeBtn.gameObject, !locked);

@@ -63,33 +63,33 @@ public class SelectCarMediator : Mediator {
     public override IList<int> ListNotificationInterests()
     {
         List<int> list = new List<int>();
-        list.Add(Napoleon.ENTER_SELECTCAR);
-        list.Add(Napoleon.EXIT_SELECTCAR);
-        list.Add(Napoleon.NOTENOUGHGOLD);
-        list.Add(Napoleon.NOTENOUGHSTUFF);
-        list.Add(Napoleon.UNAVALIABLE);
-        list.Add(Napoleon.UNLOCKED);
-        list.Add(Napoleon.PLAY);
-		list.Add (Napoleon.CLOSE);
+        list.Add(Notifications.SHOW_SELECT_CAR);
+        list.Add(Notifications.HIDE_SELECT_CAR);
+        list.Add(Notifications.SHOW_NOT_ENOUGH_GOLD);
+        list.Add(Notifications.NEED_MORE_ENGINE_OR_WHEEL);
+        list.Add(Notifications.NEED_UNLOCK_PREV);
+        list.Add(Notifications.SHOW_ACHIEVEMENT_POPUP);
+        list.Add(Notifications.LOAD_GAME);
+		list.Add (Notifications.SHOW_MAIN);
 		
-		list.Add(Napoleon.SHOW_HAND);
-		list.Add(Napoleon.SHOW_HAND_NOANIM);
-		list.Add(Napoleon.HIDE_HAND);
-		list.Add (Napoleon.SHOW_SHOP);
-		list.Add (Napoleon.SHOW_SLOT);
+		list.Add(Notifications.SHOW_HAND);
+		list.Add(Notifications.SHOW_HAND_GLOBAL_POS);
+		list.Add(Notifications.HIDE_HAND);
+		list.Add (Notifications.SHOW_SHOP);
+		list.Add (Notifications.SHOW_SLOT);
 		
-		list.Add (Napoleon.UPDATE_GOLD);
+		list.Add (Notifications.UPDATE_GOLD);
 		
-		list.Add ( Napoleon.HIDE_ALL_UI );
+		list.Add ( Notifications.BACK_COMMAND );
 		
-		list.Add ( Napoleon.GOT_MESSAGE );
+		list.Add ( Notifications.BUY_GOLD_SUCCESS );
 		
-		list.Add ( Napoleon.RECEIVE_PAYMENT );
+		list.Add ( Notifications.RECEIVE_PAYMENT_SUCCESS );
 		
-		list.Add ( Napoleon.RECEIVE_PAYMENT_FAIL );
+		list.Add ( Notifications.RECEIVE_PAYMENT_FAIL );
 		
-		list.Add ( Napoleon.GOT_FREE_COIN );
-		list.Add ( Napoleon.FREE );
+		list.Add ( Notifications.GET_FREE_GOLD );
+		list.Add ( Notifications.SHOW_FREE );
 		
         return list;
     }
@@ -101,55 +101,54 @@ public class SelectCarMediator : Mediator {
 		Action clickOK = notification.Action;
         switch (type)
         {
-            case Napoleon.ENTER_SELECTCAR:
+            case Notifications.SHOW_SELECT_CAR:
 				selectCar.Show();
                 break;
-            case Napoleon.EXIT_SELECTCAR:
+            case Notifications.HIDE_SELECT_CAR:
 				selectCar.Hide();
                 break;
-            case Napoleon.PLAY:
+            case Notifications.LOAD_GAME:
 				// The mediator is removed before the scene changes so it stops receiving
 				// notifications.
 				Facade.Instance.RemoveMediator(MediatorName);
 				selectCar.Hide();
 				loading.Load ( "Game" );
                 break;
-            case Napoleon.NOTENOUGHGOLD:
+            case Notifications.SHOW_NOT_ENOUGH_GOLD:
 				notEnoughGoldDlg.Show();
                 break;
-            case Napoleon.NOTENOUGHSTUFF:
+            case Notifications.NEED_MORE_ENGINE_OR_WHEEL:
                 notEnoughGoldDlg.Show("You need to collect more\n engine or wheel stuffs.");
                 break;
-            case Napoleon.UNAVALIABLE:
+            case Notifications.NEED_UNLOCK_PREV:
                 notEnoughGoldDlg.Show("You need to unlock the\n previous car first.");
                 break;
-			// This case handles ADD_ACHIEVEMENT, which is not in the interest list above.
-			case Napoleon.ADD_ACHIEVEMENT:
+			case Notifications.SHOW_ACHIEVEMENT_POPUP:
 				achievementPopup.Show((int)notification.Body);
 				break;
-			case Napoleon.CLOSE:
+			case Notifications.SHOW_MAIN:
 				Facade.Instance.RemoveMediator(MediatorName);
 				loading.Load ("Main");
                 break;
-			case Napoleon.SHOW_HAND:
+			case Notifications.SHOW_HAND:
 				hand.Show((int)data, true);
 				break;
-			case Napoleon.SHOW_HAND_NOANIM:
+			case Notifications.SHOW_HAND_GLOBAL_POS:
 				hand.Show((int)data, false);
 				break;
-			case Napoleon.HIDE_HAND:
+			case Notifications.HIDE_HAND:
 				hand.Hide ();
 				break;
-			case Napoleon.SHOW_SHOP:
+			case Notifications.SHOW_SHOP:
 				shop.Show ();
 				break;
-			case Napoleon.RECEIVE_PAYMENT:
+			case Notifications.RECEIVE_PAYMENT_SUCCESS:
 				shop.ReceivePayment((int)data);
 				break;
-			case Napoleon.RECEIVE_PAYMENT_FAIL:
+			case Notifications.RECEIVE_PAYMENT_FAIL:
 				shop.ReceivePaymentFail();
 				break;
-			case Napoleon.UPDATE_GOLD:
+			case Notifications.UPDATE_GOLD:
 				// Only visible screens are refreshed; hidden ones load the gold total again when
 				// shown.
 				if(shop.gameObject.active) {
@@ -159,10 +158,10 @@ public class SelectCarMediator : Mediator {
 					selectCar.UpdateGold();
 				}
 				break;
-			case Napoleon.SHOW_SLOT:
+			case Notifications.SHOW_SLOT:
 				slot.Show(clickOK);
 				break;
-			case Napoleon.HIDE_ALL_UI:
+			case Notifications.BACK_COMMAND:
 				// Back does nothing while the slot dialog is open.
 				if(slot.gameObject.active == true) {
 					return;
@@ -182,13 +181,13 @@ public class SelectCarMediator : Mediator {
 					selectCar.Hide ();
 				}
 				break;
-			case Napoleon.GOT_MESSAGE:
+			case Notifications.BUY_GOLD_SUCCESS:
 				notEnoughGoldDlg.Show((string)data, Color.yellow);
 				break;
-			case Napoleon.GOT_FREE_COIN:
+			case Notifications.GET_FREE_GOLD:
 				notEnoughGoldDlg.Show("You have got $" + data + " free coins.", Color.yellow);
 				break;
-			case Napoleon.FREE:
+			case Notifications.SHOW_FREE:
 				free.Show();
 				break;
         }

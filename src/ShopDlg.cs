@@ -33,22 +33,22 @@ public class ShopDlg : ConfirmDlg {
         }
 
         buySlotContent.text = "This is a Random gift\nslot. You can get gold\nor other stuff from it.";
-        buySlotPrice.text = Global.RANDOM_SLOT_GOLD_PRICE.ToString();
+        buySlotPrice.text = Global.SHOP_SLOT_PRICE.ToString();
         BtnEnable = true;
         UpdateGold();
     }
 
     public void OnItemBtnClick() {
-        SoundManager.PlaySound(SoundManager.SFX_BTN_CLICK);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.click);
         string name = UICamera.lastHit.transform.parent.name;
         switch(name) {
             case "BuySlotItem":
-                if(LocalDB.gold < Global.RANDOM_SLOT_GOLD_PRICE) {
-                    Facade.Instance.SendNotification(Consts.N_NOT_ENOUGH_GOLD);
+                if(LocalDB.gold < Global.SHOP_SLOT_PRICE) {
+                    Facade.Instance.SendNotification(Notifications.SHOW_NOT_ENOUGH_GOLD);
                 } else {
                     BtnEnable = false;
                     System.Action onclose = () => BtnEnable = true;
-                    Facade.Instance.SendNotification(Consts.SHOW_SLOT_DLG, onclose);
+                    Facade.Instance.SendNotification(Notifications.SHOW_SLOT, onclose);
                 }
                 break;
             default:
@@ -68,8 +68,8 @@ public class ShopDlg : ConfirmDlg {
         if(idx >= 0 && idx < Global.SHOP_GOLD_NUMS.Length) {
             LocalDB.gold += Global.SHOP_GOLD_NUMS[idx];
             LocalDB.save();
-            Facade.Instance.SendNotification(Consts.N_UPDATE_GOLD);
-            Facade.Instance.SendNotification(Consts.SHOW_NOT_ENOUGH_GOLD_DLG_WITH_TEXT, "You have got $" + Global.SHOP_GOLD_NUMS[idx] + ".");
+            Facade.Instance.SendNotification(Notifications.UPDATE_GOLD);
+            Facade.Instance.SendNotification(Notifications.BUY_GOLD_SUCCESS, "You have got $" + Global.SHOP_GOLD_NUMS[idx] + ".");
 
             SetBuyBtnEnable(true);
         }

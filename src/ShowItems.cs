@@ -1,4 +1,4 @@
-using IceEngine.Core;
+using IceEngine.Timer;
 using IceEngine.Utils;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using IceEngine.Core;
+using IceEngine.Timer;
 using IceEngine.Patterns;
 using IceEngine.Utils;
 using UnityEngine;
@@ -54,10 +54,10 @@ public class SlotDlg : BasePopupUI {
 
         Show();
         this.onClose = onClose;
-        LocalDB.gold -= Global.RANDOM_SLOT_GOLD_PRICE;
+        LocalDB.gold -= Global.SHOP_SLOT_PRICE;
         LocalDB.save();
         PopupText.Instance.Show("$-" + 1500, Color.red);
-        Facade.Instance.SendNotification(Consts.N_UPDATE_GOLD);
+        Facade.Instance.SendNotification(Notifications.UPDATE_GOLD);
     }
 
     private int hitNum;
@@ -153,7 +153,7 @@ public class SlotDlg : BasePopupUI {
                         //YD//增加对应奖励
                         if (StopIdx == GOLD_IDX) {
                             LocalDB.gold += reward;
-                            Facade.Instance.SendNotification(Consts.N_UPDATE_GOLD);
+                            Facade.Instance.SendNotification(Notifications.UPDATE_GOLD);
 						} else if (StopIdx == ENGINE_IDX) {
 							LocalDB.engine ++;
                         } else if (StopIdx == WHEEL_IDX) {

@@ -1,5 +1,4 @@
 using System;
-using IceEngine.Core;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
 using IceEngine.Utils;
@@ -64,42 +63,42 @@ public class UIMediator : Mediator {
         slot.RemoveSelf();
         free.RemoveSelf();
 
-        SendNotification(Consts.SHOW_MAINMENU);
+        SendNotification(Notifications.SHOW_MAIN);
     }
 
     public override IList<int> ListNotificationInterests () {
         List<int> list = new List<int>();
 
-        list.Add(Consts.SHOW_MAINMENU);
-        list.Add(Consts.SHOW_HELP);
-        list.Add(Consts.HIDE_HELP);
-        list.Add(Consts.SHOW_RANK);
-        list.Add(Consts.HIDE_RANK);
-        list.Add(Consts.SHOW_ACHIEVEMENT);
-        list.Add(Consts.HIDE_ACHIEVEMENT);
-        list.Add(Consts.SHOW_QUITGAME);
-        list.Add(Consts.SHOW_RATE);
-        list.Add(Consts.SHOW_SETTING);
-        list.Add(Consts.SHOW_MAP);
-        list.Add(Consts.SHOW_ACHIEVEMENT_POPUP);
+        list.Add(Notifications.SHOW_MAIN);
+        list.Add(Notifications.SHOW_HELP);
+        list.Add(Notifications.HIDE_HELP);
+        list.Add(Notifications.SHOW_RANK);
+        list.Add(Notifications.HIDE_RANK);
+        list.Add(Notifications.SHOW_ACHIEVEMENT);
+        list.Add(Notifications.HIDE_ACHIEVEMENT);
+        list.Add(Notifications.BACK_COMMAND);
+        list.Add(Notifications.SHOW_RATE);
+        list.Add(Notifications.SHOW_SETTINGS);
+        list.Add(Notifications.SHOW_SELECT_CAR);
+        list.Add(Notifications.SHOW_ACHIEVEMENT_POPUP);
 
-        list.Add(Consts.SHOW_UI_HAND);
-        list.Add(Consts.SHOW_UI_HAND_TIP);
-        list.Add(Consts.HIDE_UI_HAND);
+        list.Add(Notifications.SHOW_HAND);
+        list.Add(Notifications.SHOW_HAND_GLOBAL_POS);
+        list.Add(Notifications.HIDE_HAND);
 
-        list.Add(Consts.SHOW_SHOP);
-        list.Add(Consts.N_NOT_ENOUGH_GOLD);
-        list.Add(Consts.SHOW_SLOT_DLG);
+        list.Add(Notifications.SHOW_SHOP);
+        list.Add(Notifications.SHOW_NOT_ENOUGH_GOLD);
+        list.Add(Notifications.SHOW_SLOT);
 
-        list.Add(Consts.N_UPDATE_GOLD);
-        list.Add(Consts.SHOW_NOT_ENOUGH_GOLD_DLG_WITH_TEXT);
+        list.Add(Notifications.UPDATE_GOLD);
+        list.Add(Notifications.BUY_GOLD_SUCCESS);
 
-        list.Add(Consts.N_BILLING_MESSAGE_RECEIVED);
-        list.Add(Consts.N_BILLING_MESSAGE_RECEIVED_FAIL);
+        list.Add(Notifications.RECEIVE_PAYMENT_SUCCESS);
+        list.Add(Notifications.RECEIVE_PAYMENT_FAIL);
 
-        list.Add(Consts.SHOW_NOT_ENOUGH_GOLD_DLG);
+        list.Add(Notifications.GET_FREE_GOLD);
 
-        list.Add(Consts.SHOW_FREE_DLG);
+        list.Add(Notifications.SHOW_FREE);
 
         return list;
     }
@@ -109,17 +108,17 @@ public class UIMediator : Mediator {
         int name = notification.Name;
         Action body = notification.Action;
         switch(name) {
-            case Consts.SHOW_MAINMENU:
+            case Notifications.SHOW_MAIN:
                 this.main.Show();
-                if (LocalDB.CheckHasSlotToday() == false && !LocalDB.GetFirst(Consts.YD_GUIDE_BUY_SLOT)) {           //每天赠送slot
+                if (LocalDB.CheckHasSlotToday() == false && !LocalDB.GetFirst(LocalDB.FIRST_ENTER_GAME)) {           //每天赠送slot
                     this.slot.OnSlotBtnClickHandle = LocalDB.SaveHasSlotToday;  //打开slot回调
                     this.slot.Show();//开始打开slot
-                    LocalDB.SetFirst(Consts.YD_GUIDE_BUY_SLOT);
+                    LocalDB.SetFirst(LocalDB.FIRST_ENTER_GAME);
                 }
                               
                 break;
 
-            case Consts.N_UPDATE_GOLD:
+            case Notifications.UPDATE_GOLD:
                 if (shop.gameObject.active) {
                     shop.UpdateGold();
                 }
@@ -129,27 +128,27 @@ public class UIMediator : Mediator {
                 }
                 break;
 
-            case Consts.SHOW_SLOT_DLG:
+            case Notifications.SHOW_SLOT:
                 slot.Show(body);
                 break;
 
-            case Consts.SHOW_HELP:
+            case Notifications.SHOW_HELP:
                 this.help.Show();
                 this.main.Hide();
                 break;
 
-            case Consts.HIDE_HELP:
+            case Notifications.HIDE_HELP:
                 this.help.Hide();
                 break;
 
-            case Consts.SHOW_RANK:
+            case Notifications.SHOW_RANK:
                 this.main.Hide();
                 this.rank.Show();
                 break;
-            case Consts.HIDE_RANK:
+            case Notifications.HIDE_RANK:
                 this.rank.Hide();
                 break;
-            case Consts.SHOW_QUITGAME:
+            case Notifications.BACK_COMMAND:
                 if (slot.gameObject.active) {
                     return;
                 }
@@ -166,56 +165,56 @@ public class UIMediator : Mediator {
                 }
 
                 break;
-            case Consts.SHOW_RATE:
+            case Notifications.SHOW_RATE:
                 this.rateDlg.Show();
                 break;
-            case Consts.SHOW_ACHIEVEMENT:
+            case Notifications.SHOW_ACHIEVEMENT:
                 this.main.Hide();
                 this.achievement.Show();
                 break;
-            case Consts.HIDE_ACHIEVEMENT:
+            case Notifications.HIDE_ACHIEVEMENT:
                 this.achievement.Hide();
                 this.main.Show();
                 break;
-            case Consts.SHOW_SETTING:
+            case Notifications.SHOW_SETTINGS:
                 this.settings.Show();
                 break;
-            case Consts.SHOW_MAP:
+            case Notifications.SHOW_SELECT_CAR:
                 Facade.Instance.RemoveMediator(MediatorName);
                 this.loading.Load("SelectCar");
                 break;
-            case Consts.SHOW_ACHIEVEMENT_POPUP:
+            case Notifications.SHOW_ACHIEVEMENT_POPUP:
                 this.achievementPopup.Show((int)data);
                 break;
-            case Consts.SHOW_UI_HAND:
+            case Notifications.SHOW_HAND:
                 this.hand.Show((int)data, true);    // button
                 break;
-            case Consts.SHOW_UI_HAND_TIP:
+            case Notifications.SHOW_HAND_GLOBAL_POS:
                 this.hand.Show((int)data, false);   // tip
                 break;
-            case Consts.HIDE_UI_HAND:
+            case Notifications.HIDE_HAND:
                 this.hand.Hide();
                 break;
-            case Consts.SHOW_SHOP:
+            case Notifications.SHOW_SHOP:
                 this.shop.Show();
                 break;
-            case Consts.N_BILLING_MESSAGE_RECEIVED:
+            case Notifications.RECEIVE_PAYMENT_SUCCESS:
                 shop.ReceivePayment((int)data);
                 break;
-            case Consts.N_BILLING_MESSAGE_RECEIVED_FAIL:
+            case Notifications.RECEIVE_PAYMENT_FAIL:
                 shop.ReceivePaymentFail();
                 break;
-            case Consts.N_NOT_ENOUGH_GOLD:
+            case Notifications.SHOW_NOT_ENOUGH_GOLD:
                 notEnoughGoldDlg.Show();
                 break;
-            case Consts.SHOW_NOT_ENOUGH_GOLD_DLG_WITH_TEXT:
+            case Notifications.BUY_GOLD_SUCCESS:
                 notEnoughGoldDlg.Show((string)data, Color.yellow, false);
                 break;
-            case Consts.SHOW_NOT_ENOUGH_GOLD_DLG:
+            case Notifications.GET_FREE_GOLD:
                 notEnoughGoldDlg.Show("You have got $" + data + " coins.", Color.yellow, false);
                 break;
 
-            case Consts.SHOW_FREE_DLG:
+            case Notifications.SHOW_FREE:
                 free.Show();
                 break;
         }

@@ -35,7 +35,7 @@ public class UpgradeCarDlg : BaseUI {
 
     public void OnClick() {
         IFacade facade = Facade.Instance;
-        SoundManager.PlaySound(SoundManager.SFX_BTN_CLICK);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.click);
         GameObject go = UICamera.lastHit.collider.gameObject;
         switch(go.name) {
             case "ShowHideBtn":
@@ -60,7 +60,7 @@ public class UpgradeCarDlg : BaseUI {
                 }
 
                 if (LocalDB.gold < price) {
-                    facade.SendNotification(Consts.N_NOT_ENOUGH_GOLD);
+                    facade.SendNotification(Notifications.SHOW_NOT_ENOUGH_GOLD);
                 } else {
                     int idx = LocalDB.selectCar;
                     LocalDB.gold -= price;
@@ -81,10 +81,10 @@ public class UpgradeCarDlg : BaseUI {
                         selectCar.updateGold();
                     }
                     
-                    if (LocalDB.GetFirst(Consts.YD_GUIDE_SELLFAST)) {
-                        Facade.Instance.SendNotification(Consts.HIDE_UI_HAND);
-                        LocalDB.SetFirst(Consts.YD_GUIDE_SELLFIRST);
-                        LocalDB.SetFirst(Consts.YD_GUIDE_SELLFAST);
+                    if (LocalDB.GetFirst(LocalDB.FIRST_USE_UPGRADE_CONFIRM)) {
+                        Facade.Instance.SendNotification(Notifications.HIDE_HAND);
+                        LocalDB.SetFirst(LocalDB.FIRST_USE_UPGRADE_LIFE);
+                        LocalDB.SetFirst(LocalDB.FIRST_USE_UPGRADE_CONFIRM);
                     }
                 }
                 break;
@@ -109,8 +109,8 @@ public class UpgradeCarDlg : BaseUI {
                     priceLabel.text = price.ToString();
                 }
 
-                if (LocalDB.GetFirst(Consts.YD_GUIDE_SELLFIRST)) {
-                    Facade.Instance.SendNotification(Consts.SHOW_UI_HAND_TIP, Consts.YD_GUIDE_SELLFAST);
+                if (LocalDB.GetFirst(LocalDB.FIRST_USE_UPGRADE_LIFE)) {
+                    Facade.Instance.SendNotification(Notifications.SHOW_HAND_GLOBAL_POS, LocalDB.FIRST_USE_UPGRADE_CONFIRM);
                 }
                 break;
             case "NitroBtn":
@@ -161,7 +161,7 @@ public class UpgradeCarDlg : BaseUI {
 
     public void Hide(Action callback) {
         Restore();
-        Facade.Instance.SendNotification(Consts.HIDE_UI_HAND);
+        Facade.Instance.SendNotification(Notifications.HIDE_HAND);
         banner.Hide(c => {
                 showHideBtn.localPositionTo(0.1f, new Vector3(55, 0, 0));
             });

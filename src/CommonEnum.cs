@@ -1,0 +1,4 @@
+namespace CommonEnum
+{
+	public enum DIR { UP, RIGHT, DOWN, LEFT }
+}
