@@ -1,7 +1,7 @@
 // Stand-in for the mobile ad, billing and sign-in service the game calls (IvyFacade, IvyConf,
 // FacadeListener, AD_MODE, AD_POS). It is not the service: no ads are shown, no store or account is
 // reached, nothing goes over the network. Ads, more-games and the free-coin offer only log a line;
-// billing answers unpaid (a failed payment) unless a test's own code set PayForTests; sign-in
+// billing answers unpaid (no payment callback) unless a test's own code set PayForTests; sign-in
 // refuses; OnQuit logs and quits the application. The callbacks in FacadeListener are raised only
 // by DoBilling or by a test.
 using System;
@@ -54,7 +54,6 @@ public class IvyFacade {
 	public void DoBilling(int billingId) {
 		Debug.Log("Billing " + billingId + (PayForTests ? ": paid" : ": not paid"));
 		if (PayForTests) FacadeListener.OnPaymentSuccess(billingId, "");
-		else FacadeListener.OnPaymentFail(billingId);
 	}
 }
 
@@ -63,7 +62,6 @@ namespace IceMediator {
 	public static class FacadeListener {
 		public static event Action<int> GetFreeGoldSuccessEvent;
 		public static event Action<int, string> PaymentSuccessEvent;
-		public static event Action<int> PaymentFailEvent;
 
 		public static void OnGetFreeGoldSuccess(int gold) {
 			if (GetFreeGoldSuccessEvent != null) GetFreeGoldSuccessEvent(gold);
@@ -71,10 +69,6 @@ namespace IceMediator {
 
 		public static void OnPaymentSuccess(int billingId, string data) {
 			if (PaymentSuccessEvent != null) PaymentSuccessEvent(billingId, data);
-		}
-
-		public static void OnPaymentFail(int billingId) {
-			if (PaymentFailEvent != null) PaymentFailEvent(billingId);
 		}
 	}
 }
