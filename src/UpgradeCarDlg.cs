@@ -67,10 +67,10 @@ public class UpgradeCarDlg : BaseUI {
                     PopupText.Instance.Show("$-" + price, Color.red);
 
                     //YD//升级设置
-                    LocalDB.setCarLifeLv(idx, lifeLv);
-                    LocalDB.setCarHandlingLv(idx, handlingLv);
-                    LocalDB.setCarNitroLv(idx, nitroLv);
-                    LocalDB.setCarFirepowerLv(idx, firepowerLv);
+                    LocalDB.setCarLifeLv(idx, Mathf.Min(lifeLv, Global.MAX_CAR_UPGRADE_LV));
+                    LocalDB.setCarHandlingLv(idx, Mathf.Min(handlingLv, Global.MAX_CAR_UPGRADE_LV));
+                    LocalDB.setCarNitroLv(idx, Mathf.Min(nitroLv, Global.MAX_CAR_UPGRADE_LV));
+                    LocalDB.setCarFirepowerLv(idx, Mathf.Min(firepowerLv, Global.MAX_CAR_UPGRADE_LV));
 
                     //YD//保存
                     LocalDB.save();
@@ -135,6 +135,7 @@ public class UpgradeCarDlg : BaseUI {
 
             selectCar = transform.parent.Find("SelectCar").GetComponent<SelectCarDlg>();
         }
+        Restore();
 
         showHideBtn.localPosition = new Vector3(55, 0, 0);
         bottom.localPosition = new Vector3(0, -100, 0);
