@@ -88,11 +88,11 @@ public class PlayerCar : Car
 			{	
 				mouseDownPos = currMousePosition;
 				mouseDown = true;
-				if(Tips.IsShow)
-					return;
 				// The touch count is saved here and compared against on later frames to detect the
 				// finger lifting.
 				touch = Input.touchCount;
+				if(Tips.IsShow)
+					return;
 				// The press is still marked as held, so a low-nitro press shows the warning once
 				// and no boost until the finger lifts.
 				if (Nitro <= 0.05f)

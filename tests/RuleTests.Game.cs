@@ -33,6 +33,18 @@ public class GameRuleTests
 	}
 
 	[Fact]
+	public void ATouchDuringTheTipsStillEndsOnLiftSoTheNextTouchBoosts()
+	{
+		PlayerCar car = GameLevelTests.Start();
+		GameLevelTests.C("wait 1.5");
+		Tips.IsShow = true;
+		GameLevelTests.C("touch 1", "wait 0.1", "touch 0", "wait 0.1");
+		Tips.IsShow = false;
+		GameLevelTests.C("touch 1", "wait 0.2");
+		Assert.Equal(car.DefaultSpeed * 1.5f, car.Speed);
+	}
+
+	[Fact]
 	public void PlayerCarClampsHpNitroBulletsMissilesAndShieldsAndItsShieldBlocksDamage()
 	{
 		PlayerCar car = GameLevelTests.Start(null, null);
