@@ -59,9 +59,9 @@ public class DailyGoalDlg : ConfirmDlg
         // Hide.
         int duration = complete ? 15 : 10;
         CountDown.text = duration.ToString();
-        // duration is captured by the lambda, so each tick decrements the same value shown on the
-        // label.
-        timer = IceTimer.Start(1, duration, () => { CountDown.text = (duration--).ToString(); }, Hide, true);
+        // duration is captured by the lambda: each tick lowers it, then shows it, down to 0 as the
+        // dialog closes.
+        timer = IceTimer.Start(1, duration, () => { CountDown.text = (--duration).ToString(); }, Hide, true);
         ButtonLabel.text = complete ? "CLOSE" : "PLAY";
         base.Show();
         SetData(complete);

@@ -36,6 +36,7 @@ public class PlayerCar : Car
 	public int MaxBulletNum;
 	private int _bulletNum;
 	private float updateUITime;
+	private int countedKm;
 	
 	private GameObject GetItemFx;
 	private GameObject ShieldFx;
@@ -599,8 +600,9 @@ public class PlayerCar : Car
 		}
 		
 		
-		// The whole thousands count is added on every Move call, not only when it changes.
-		Global.TOTAL_DISTANCE += dis;
+		// Each whole thousand driven is added to the total once, when it is reached.
+		Global.TOTAL_DISTANCE += dis - countedKm;
+		countedKm = dis;
 		if (Global.TOTAL_DISTANCE == Global.ACHIEVEMENT_NUM[19])
 		{
 			LocalDB.totalDrive = Global.TOTAL_DISTANCE	;

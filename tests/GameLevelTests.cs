@@ -107,14 +107,14 @@ public class GameLevelTests
 	public void Job18_RoundStartShowsThreeGoalsAndPlayStartsWithAShield()
 	{
 		string save = HostRun.NewSave();
-		string o = HostRun.Run("Game", save, "show DailyGoalDlg", "click CloseBtn OnBtnClick", "wait 1", "tree /MyCar1/Shield", "tree DailyGoalDlg", "show GameUI");
+		string o = HostRun.Run("Game", save, "show DailyGoalDlg", "wait 1.1", "show CountDown", "click CloseBtn OnBtnClick", "wait 1", "tree /MyCar1/Shield", "tree DailyGoalDlg", "show GameUI");
 		string[] titles = { "GET SCORES", "MISSILES", "SHIELDS" };
 		var sets = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/DailyGoals.json"))).RootElement
 			.EnumerateArray().Select(s => s.EnumerateArray().Select(e => e.GetString()).ToArray());
 		Assert.Contains(sets, s => s[3] == Shown(o, "RewardGold") && Enumerable.Range(0, 3).All(i =>
 			Shown(o, "Goal" + (i + 1) + "/Num") == s[i].Substring(2) && Shown(o, "Goal" + (i + 1) + "/Label") == titles[s[i][0] - '0']));
 		Assert.Equal("PLAY", Shown(o, "CloseBtn/Label"));
-		Assert.Equal("10", Shown(o, "CloseBtn/CountDown"));
+		InOrder(o, "CloseBtn/CountDown: 10\n", "CloseBtn/CountDown: 9\n");
 		Assert.Contains("\n/MyCar1/Shield\n", o);
 		Assert.Contains("no active object DailyGoalDlg", o);
 		Assert.True(int.Parse(Shown(o, "ScoreTxt")) > 0);

@@ -156,6 +156,19 @@ public class GameRuleTests
 		Assert.Equal(achievement == 0 ? Global.ACHIEVEMENT_NOT_RECEIVED : Global.ACHIEVEMENT_REACHED, LocalDB.getAchievementValid(0));
 	}
 
+	[Fact]
+	public void TheTotalDistanceGrowsOncePerWholeKilometreAndARevivalDoesNotCountTheRoundAgain()
+	{
+		PlayerCar car = GameLevelTests.Start("{\"driveTotal\": 7}");
+		Global.DISTANCE = 2990;
+		GameLevelTests.C("wait 0.5");
+		Assert.Equal(10, Global.TOTAL_DISTANCE);
+		car.state = Car.ST_DIE;
+		GameLevelTests.C("wait 2.1", "click Revive OnBtnClick", "wait 1");
+		Assert.Equal(10, LocalDB.totalDrive);
+		Assert.Equal(10, Global.TOTAL_DISTANCE);
+	}
+
 	/// <summary>The next of s (picking from Scene1, Scene0 by rates) for a roll in (lo, hi], the seed set so.</summary>
 	static Scene Next(Scene s, float lo, float hi, params float[] rates)
 	{
