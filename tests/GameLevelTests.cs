@@ -136,13 +136,16 @@ public class GameLevelTests
 	}
 
 	[Theory]
-	[InlineData(1, "tilt 0.5")]
-	[InlineData(0, "mouse down 0 -100")]
-	public void Job20_TiltOrTheWheelSteersAndTheRoadEdgeHurts(int gravity, string steer)
+	[InlineData(1, "tilt 0.5", "tilt -0.5")]
+	[InlineData(0, "mouse down 0 -100", "mouse down -100 100")]
+	public void Job20_TiltOrTheWheelSteersAndTheRoadEdgeHurts(int gravity, string right, string left)
 	{
 		PlayerCar car = Start("{\"gravity\": " + gravity + "}", false);
-		C(steer, gravity == 0 ? "click Wheel OnTouch" : "", "wait 0.5");
-		Assert.InRange(car.trans.position.x, 1.5f, 7);
+		C(right, gravity == 0 ? "click Wheel OnTouch" : "", "wait 0.5");
+		float x = car.trans.position.x;
+		Assert.InRange(x, 1.5f, 7);
+		C(left, "wait 0.5");
+		Assert.True(car.trans.position.x < x);
 		Assert.Equal(car.MaxHp, car.HP);
 		if (gravity == 1)
 		{

@@ -68,8 +68,8 @@ public class UICamera : MonoBehaviour {
 
 	public static RaycastHit lastHit;
 	public static int currentTouchID = -1;
-	/// <summary>Touches pressing a widget (the host or a test sets it).</summary>
-	public static int touchCount;
+	/// <summary>Presses that are down: the mouse's button 0 while it is held.</summary>
+	public static int touchCount { get { return Input.GetMouseButton(0) ? 1 : 0; } }
 	static Dictionary<int, MouseOrTouch> touches = new Dictionary<int, MouseOrTouch>();
 	static List<UICamera> cameras = new List<UICamera>();
 

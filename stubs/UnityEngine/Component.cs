@@ -85,13 +85,20 @@ namespace UnityEngine {
 					if (mi.Name == name && mi.GetParameters().Length <= 1) { m = mi; break; }
 			return d[name] = m;
 		}
-		/// <summary>Calls the named method with no argument or the one given; logs what it throws, as the engine does.</summary>
+		/// <summary>
+		/// Calls the named method with no argument or the one given; logs what it throws, as the engine
+		/// does. A method that needs a value and is sent none is refused with an error line.
+		/// </summary>
 		internal bool Call(string name, object arg = null) {
 			var m = Find(GetType(), name);
 			if (m == null) return false;
 			var ps = m.GetParameters();
+			if (arg == null && ps.Length == 1 && ps[0].ParameterType.IsValueType) {
+				Debug.LogError("Failed to call function " + name + " of class " + GetType().Name + ": it needs a parameter and none was sent.");
+				return true;
+			}
 			try {
-				var r = m.Invoke(this, ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
+				var r = m.Invoke(this, ps.Length == 0 ? null : new[] { arg });
 				if (r is IEnumerator) StartCoroutine((IEnumerator)r);
 			} catch (Exception e) {
 				Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
