@@ -114,7 +114,7 @@ static class Levels
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject go = P("Game/Scene" + i);
-			Mesh(N(go, "body"), new Vector3(12, 1, 100));
+			Mesh(N(go, "body"), new Vector3(12, 1, 100)).AddComponent<MeshCollider>();
 			Scene s = road[i] = go.AddComponent<Scene>();
 			s.Offset = new Vector3(0, -.5f, 0);
 			s.boundWidth = 6;

@@ -141,11 +141,12 @@ public class GameLevelTests
 	public void Job20_TiltOrTheWheelSteersAndTheRoadEdgeHurts(int gravity, string right, string left)
 	{
 		PlayerCar car = Start("{\"gravity\": " + gravity + "}", false);
-		C(right, gravity == 0 ? "click Wheel OnTouch" : "", "wait 0.5");
+		C(right, gravity == 0 ? "click Wheel OnTouch" : "", "wait 2");
 		float x = car.trans.position.x;
-		Assert.InRange(x, 1.5f, 7);
-		C(left, "wait 0.5");
+		Assert.InRange(x, 5, 7);
+		C(left, "wait 1");
 		Assert.True(car.trans.position.x < x);
+		Assert.Equal(0, car.GetBounds().min.y, 3);
 		Assert.Equal(car.MaxHp, car.HP);
 		if (gravity == 1)
 		{
@@ -249,11 +250,17 @@ public class GameLevelTests
 	[Fact]
 	public void Job26_NpcCarsFollowStrikeFleeThrowBombsAndAreRecycledBehind()
 	{
-		PlayerCar car = Start();
+		PlayerCar car = Start(null, false);
 		NoTraps();
 		car.BulletNum = 0;
 		C("wait 2.5");
-		Assert.Contains(NpcCar.ActiveCars.Values, c => c.SubState == NpcCar.SB_STRIKE);
+		NpcCar striker = NpcCar.ActiveCars.Values.First(c => c.SubState == NpcCar.SB_STRIKE);
+		striker.trans.position = car.trans.position + new Vector3(0, 0, 5);
+		float hp = car.HP, npcHp = striker.HP;
+		for (int i = 0; i < 60 && striker.HP == npcHp; i++)
+			C("wait 0.0167");
+		Assert.True(striker.HP < npcHp);
+		Assert.True(car.HP < hp);
 		NpcCar npc = Npc(16);
 		npc.HP = npc.MaxHp * .25f;
 		C("wait 0.05");

@@ -50,7 +50,7 @@ namespace UnityEngine {
 
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
-	/// <summary>Keeps the body's state; no solver moves it.</summary>
+	/// <summary>Keeps the body's state; no solver integrates it (Physics.Step only rests it on the road).</summary>
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1;
@@ -78,7 +78,7 @@ namespace UnityEngine {
 		public Vector3 normal { get; set; }
 		public Collider otherCollider { get; set; }
 	}
-	/// <summary>Collision data; made only by a direct call (there is no solver).</summary>
+	/// <summary>Collision data, made by Physics.Step when two bodies start to overlap.</summary>
 	public class Collision {
 		public Vector3 relativeVelocity { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
@@ -86,6 +86,72 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public const int DefaultRaycastLayers = -5;
+		static Dictionary<Rigidbody, Vector3> lastPos = new Dictionary<Rigidbody, Vector3>();
+		static HashSet<(Rigidbody, Rigidbody)> touching = new HashSet<(Rigidbody, Rigidbody)>();
+
+		/// <summary>
+		/// After each fixed step, with no solver: a non-kinematic body with gravity rests on the highest
+		/// MeshCollider under it whose top is below its centre; two bodies whose colliders start to
+		/// overlap each get OnCollisionEnter.
+		/// </summary>
+		internal static void Step() {
+			var bodies = new List<(Rigidbody rb, Collider c)>();
+			var meshes = new List<Bounds>();
+			foreach (var go in GameObject.all.ToArray()) {
+				if (!go.InScene || !go.activeInHierarchy) continue;
+				Collider own = null;
+				foreach (var c in go.GetComponents<Collider>()) {
+					if (!c.enabled) continue;
+					if (c is MeshCollider) meshes.Add(c.bounds);
+					if (own == null) own = c;
+				}
+				var rbs = go.GetComponents<Rigidbody>();
+				if (rbs.Length > 0 && own != null) bodies.Add((rbs[0], own));
+			}
+			foreach (var (rb, c) in bodies) {
+				if (rb.isKinematic || !rb.useGravity) continue;
+				Bounds b = c.bounds;
+				float top = float.NegativeInfinity;
+				foreach (var m in meshes)
+					if (m.min.x < b.max.x && m.max.x > b.min.x && m.min.z < b.max.z && m.max.z > b.min.z && m.max.y < b.center.y && m.max.y > top) top = m.max.y;
+				if (top > float.NegativeInfinity) rb.transform.position += new Vector3(0, top - b.min.y, 0);
+			}
+			var pos = new Dictionary<Rigidbody, Vector3>();
+			var now = new HashSet<(Rigidbody, Rigidbody)>();
+			for (int i = 0; i < bodies.Count; i++) {
+				pos[bodies[i].rb] = bodies[i].rb.transform.position;
+				for (int j = i + 1; j < bodies.Count; j++) {
+					Bounds a = bodies[i].c.bounds, b = bodies[j].c.bounds;
+					Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max), overlap = hi - lo;
+					if (overlap.x <= 0 || overlap.y <= 0 || overlap.z <= 0) continue;
+					var pair = (bodies[i].rb, bodies[j].rb);
+					now.Add(pair);
+					if (touching.Contains(pair)) continue;
+					int axis = overlap.x < overlap.y ? (overlap.x < overlap.z ? 0 : 2) : (overlap.y < overlap.z ? 1 : 2);
+					Enter(bodies[i], bodies[j], axis, (lo + hi) * 0.5f);
+					Enter(bodies[j], bodies[i], axis, (lo + hi) * 0.5f);
+				}
+			}
+			lastPos = pos;
+			touching = now;
+		}
+
+		static void Enter((Rigidbody rb, Collider c) self, (Rigidbody rb, Collider c) other, int axis, Vector3 point) {
+			var normal = Vector3.zero;
+			normal[axis] = self.c.bounds.center[axis] < other.c.bounds.center[axis] ? -1 : 1;
+			var info = new Collision {
+				relativeVelocity = (Moved(self.rb) - Moved(other.rb)) / Time.fixedDeltaTime,
+				contacts = new[] { new ContactPoint { point = point, normal = normal, otherCollider = other.c } }
+			};
+			self.c.gameObject.SendMessage("OnCollisionEnter", info, SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>The body's movement since the step before (none for a body new to the steps).</summary>
+		static Vector3 Moved(Rigidbody rb) {
+			Vector3 last;
+			return lastPos.TryGetValue(rb, out last) ? rb.transform.position - last : Vector3.zero;
+		}
+
 		/// <summary>Hits of the ray against the active, enabled colliders in the layer mask, nearest first.</summary>
 		static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) {
 			var hits = new List<RaycastHit>();

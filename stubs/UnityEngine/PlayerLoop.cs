@@ -2,7 +2,9 @@
 // It keeps objects, transforms, components, the player loop (Awake, OnEnable, Start, FixedUpdate,
 // Update, coroutines, LateUpdate, OnDisable, OnDestroy), levels, resources, input and saved prefs, with
 // simulated, deterministic time (frames of 1/60 s, fixed steps of 0.02 s).
-// Left out: renderer, audio device, physics solver (no collisions, no gravity), animation, editor.
+// Left out: renderer, audio device, physics solver (nothing is pushed apart, no velocity is
+// integrated; after each fixed step Physics.Step only rests bodies with gravity on the road's mesh
+// and sends OnCollisionEnter to bodies that start to overlap), animation, editor.
 // Scenes and art that are not written come from placeholders: a Find of a missing path creates an
 // empty object there, and GetComponent on such an object adds the asked component.
 using System;
@@ -27,6 +29,7 @@ namespace UnityEngine {
 				fixedAcc -= Time.fixedDeltaTime;
 				Time.inFixed = true;
 				foreach (var b in MonoBehaviour.Live()) if (b.started && b.Runs) b.Call("FixedUpdate");
+				Physics.Step();
 				Time.inFixed = false;
 			}
 			foreach (var b in MonoBehaviour.Live()) if (b.started && b.Runs) b.Call("Update");
