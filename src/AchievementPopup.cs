@@ -20,9 +20,10 @@ public class AchievementPopup : BasePopupUI
             icons = this.transform.Find("Icons").GetComponent<UISpriteAnimation>();
             icon = this.transform.Find("Icons").GetComponent<UISprite>();
         }
-        // Opening the popup marks achievement idx as reached but unclaimed. Here idx is 0-based,
-        // while AchievementItem uses idx − 1.
-        LocalDB.setAchievementValid(idx, 1);
+        // Opening the popup marks a not yet reached achievement idx as reached but unclaimed; a
+        // claimed one stays claimed. Here idx is 0-based, while AchievementItem uses idx − 1.
+        if (LocalDB.IsAchievementNotReached(idx))
+            LocalDB.setAchievementValid(idx, 1);
         icons.gotoAndStop(idx);
         title.text = Global.ACHIEVEMENT_NAMES[idx];
         title.alpha = 0;

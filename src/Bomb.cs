@@ -41,6 +41,7 @@ public class Bomb : Item {
 					//使该NPC车辆具有使用道具的能力
 					npcCar.UseItem(Type);
 					OnHit();
+					break;
 				}
 			}
 		}

@@ -482,6 +482,8 @@ public class NpcCar : Car
 	public override void Dispose(){
 		base.Dispose();		
 		Game.Instance.HideLockTarget(trans);		
+		if(_lockOnTarget == this)
+			_lockOnTarget = null;
 		Game.RecoverNpcCar(this);
 		
 		int id = GetInstanceID();

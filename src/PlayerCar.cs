@@ -1151,8 +1151,10 @@ public class PlayerCar : Car
 	{		
 		if (instance != null)
 		{
-			// Only one player car exists, so any earlier one is destroyed first.
+			// Only one player car exists, so any earlier one is destroyed first, and its statics
+			// cleared so the new car looks up its camera and effects.
 			Destroy(instance.gameObject);
+			Destroy();
 		}
 		instance = ((GameObject)Instantiate(Resources.Load("MyCar/Car" + idx))).GetComponent<PlayerCar>();
 		instance.Idx = idx;

@@ -70,7 +70,8 @@ public class Scene : MonoBehaviour {
         if (body == null) {
             body = this.transform.Find ("body");
         }
-        HalfLength = body.GetComponent<MeshRenderer> ().bounds.size.z * 0.5f;
+        // Measured in the body's own space, so a segment already turned keeps its length.
+        HalfLength = body.GetComponent<MeshRenderer> ().localBounds.size.z * body.localScale.z * 0.5f;
         body.localPosition = new Vector3 (0, 0, -HalfLength) + Offset;
         if (body.GetComponent<MeshCollider> () == null) {
             body.gameObject.AddComponent<MeshCollider> ();

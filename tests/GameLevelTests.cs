@@ -269,10 +269,13 @@ public class GameLevelTests
 		for (int i = 0; i < 120 && !bomb(); i++)
 			C("wait 0.0167");
 		Assert.True(bomb());
+		npc.SendMessage("OnMouseDown");
+		Assert.Same(npc, NpcCar.GetLockOnTarget());
 		Npc(-170);
 		C("wait 0.05");
 		Assert.False(npc.gameObject.activeSelf);
 		Assert.DoesNotContain(npc, NpcCar.ActiveCars.Values);
+		Assert.Null(NpcCar.GetLockOnTarget());
 	}
 
 	[Fact]
@@ -300,6 +303,12 @@ public class GameLevelTests
 		C("wait 0.02");
 		Assert.Equal(Car.ST_HURT, npc.state);
 		Assert.True(npc.HP < npc.MaxHp);
+		// A mine under two cars goes off once.
+		NpcCar a = Npc(120), b = Npc(120, 1);
+		float ha = a.HP, hb = b.HP;
+		Game.Instance.GenerateItem(Global.ITEM_LAND_MINE).trans.position = a.trans.position;
+		C("wait 0.02");
+		Assert.Equal(1, (a.HP < ha ? 1 : 0) + (b.HP < hb ? 1 : 0));
 	}
 
 	[Fact]
@@ -421,6 +430,15 @@ public class GameLevelTests
 			Assert.Equal(Global.ACHIEVEMENT_NAMES[s.idx], Label(Panel + "AchievementPopup/Title"));
 			Assert.Equal(Global.ACHIEVEMENT_NOT_RECEIVED, LocalDB.getAchievementValid(s.idx));
 		}
+		// A claimed achievement reached again shows its popup and stays claimed.
+		LocalDB.setAchievementValid(Global.AT_DEVIL, Global.ACHIEVEMENT_REACHED);
+		LocalDB.killedInARound = Global.ACHIEVEMENT_NUM[Global.AT_DEVIL] - 1;
+		NpcCar npc = Game.Instance.GenerateNpcCar();
+		npc.Init();
+		npc.HP = 0;
+		C("wait 0.5");
+		Assert.Equal(Global.ACHIEVEMENT_NAMES[Global.AT_DEVIL], Label(Panel + "AchievementPopup/Title"));
+		Assert.Equal(Global.ACHIEVEMENT_REACHED, LocalDB.getAchievementValid(Global.AT_DEVIL));
 	}
 
 	[Fact]

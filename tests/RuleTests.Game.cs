@@ -81,6 +81,15 @@ public class GameRuleTests
 		Assert.Equal(1, LocalDB.ShieldNum);
 	}
 
+	[Fact]
+	public void ANewPlayerCarOverALiveOneLooksUpItsOwnEffects()
+	{
+		GameLevelTests.Start(null, null);
+		PlayerCar car = PlayerCar.CreateInstance(2);
+		car.StartShield(false);
+		Assert.True(car.transform.Find("Shield").gameObject.activeSelf);
+	}
+
 	[Theory]
 	[InlineData(Global.ITEM_AMMOBOX, false)]
 	[InlineData(Global.ITEM_GOLD, false)]
@@ -205,6 +214,17 @@ public class GameRuleTests
 		Assert.Equal("Scene1", Next(s4, 0, .3f, .3f, .7f).name);
 		Assert.Equal("Scene0", Next(Scene.CurScene, .3f, 1, .3f, .7f).name);
 		Assert.Equal("Scene1", Next(Scene.CurScene, .2f, 1, .1f, .1f).name);
+	}
+
+	[Fact]
+	public void ASegmentTurnedBeforeItsFirstFrameKeepsItsLength()
+	{
+		GameLevelTests.Start(null, null);
+		Scene.CurScene.transform.eulerAngles = new Vector3(0, 90, 0);
+		Scene turned = Scene.CurScene.GetNextScene();
+		GameLevelTests.C("wait 0.02");
+		Assert.Equal(90, turned.transform.eulerAngles.y, 3);
+		Assert.Equal(50, turned.HalfLength, 3);
 	}
 
 	[Theory]
