@@ -812,9 +812,9 @@ public abstract class Car : MonoBehaviour
             return;
         }
 
-        // Random.Range on ints excludes the upper bound, so this gives 1 to MaxShowExpoNum-1
+        // Random.Range on ints excludes the upper bound, so this gives 1 to MaxShowExpoNum
         // explosions.
-        int showerNum = MaxShowExpoNum > 1 ? Random.Range(1, MaxShowExpoNum) : 1;
+        int showerNum = MaxShowExpoNum > 1 ? Random.Range(1, MaxShowExpoNum + 1) : 1;
         Bounds bounds = _collider.bounds;
 
         GameObject expoPrb = null;

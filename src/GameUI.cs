@@ -138,6 +138,7 @@ public class GameUI : MonoBehaviour
 		// before the gold and shield values are read.
 		LocalDB.Init();
 		Global.CheckPerformanceLevel();
+		lastShowKill = int.MinValue;
 		
 		Transform cacheTransform = transform;
 		
@@ -278,7 +279,8 @@ public class GameUI : MonoBehaviour
 	/// 显示击杀数
 	/// </summary>
 	public void ShowKill() {
-		// The static guard stops the same kill count from being shown twice, even across scenes.
+		// The static guard stops the same kill count from being shown twice in a round; Awake clears
+		// it for the next round.
 		if(lastShowKill == LocalDB.killedInARound) {
 			return;
 		}

@@ -28,8 +28,9 @@ public class HelpDlg : BasePopupUI {
 			// The page index is picked up once, when the panel's scroll x stops changing between
 			// frames.
 			if(Mathf.Approximately(Math.Abs(x - contentLastX), 0)) {
-				// The page number is |x| / moveStep, rounded to the nearest page.
-				int idx = (int)Math.Round(Math.Abs(x / moveStep));
+				// The page number is -x / moveStep, rounded to the nearest page; a rest right of the
+				// first page gives a negative one, which springs back to page zero.
+				int idx = (int)Math.Round(-x / moveStep);
 				if(!idxUpdated) {
 					idxUpdated = true;
 					this.idx = idx;

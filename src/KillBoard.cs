@@ -16,6 +16,10 @@ public class KillBoard : BaseUI {
 			label = t.Find("Label").GetComponent<UILabel>();
 			back = t.Find("Background").GetComponent<UISprite>();
 		}
+		// An earlier show's tweens are stopped, so their end does not remove this board.
+		Go.killAllTweensWithTarget(t);
+		Go.killAllTweensWithTarget(label);
+		Go.killAllTweensWithTarget(back);
 		
 		label.alpha = 1;
 		back.alpha = 1;

@@ -472,7 +472,7 @@ public class NpcCar : Car
 		base.On_HitByMissile(hit);		
 		if(_hp > 0)
 			HP -= hit.power;
-		else hasHurt = true;		
+		hasHurt = true;		
 		if(_hp <= 0){
 			SoundManager.PlaySound(10);			
 			GameUI.Instance.ShowKill();

@@ -50,7 +50,7 @@ class RankItem
         get { return int.Parse(_score.text == string.Empty ? "0" : _score.text); }
         set
         {
-            if (score == value)
+            if (_score.text == value.ToString())
                 return;
             _score.text = value.ToString();
         }

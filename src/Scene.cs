@@ -359,7 +359,7 @@ public class Scene : MonoBehaviour {
 
         Vector3 pos = Vector3.zero;
         // Allows up to three consecutive empty results per car before giving up on that car. The
-        // counter resets after every successful spawn.
+        // counter resets for each car, spawned or given up.
         int tryTime = 3;
         while (rNum > 0) {
             npcCar = game.GenerateNpcCar();
@@ -385,6 +385,7 @@ public class Scene : MonoBehaviour {
                 tryTime = 3;
             } else if (--tryTime <= 0) {
                 rNum--;
+                tryTime = 3;
             }
         }
     }
