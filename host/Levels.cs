@@ -1,6 +1,6 @@
 // The level builders: each makes what its level's scripts need to exist with values, as the level's
 // scene would hold it, and the prefabs under the Resources paths the code loads. Everything else comes
-// from the engine stand-in's placeholders (shared/HOST.md). Plain data, one block a level.
+// from the engine stand-in's placeholders. Plain data, one block a level.
 using System;
 using System.Collections.Generic;
 using IceEngine.Utils;

@@ -1,6 +1,6 @@
 // The start: registers the levels, loads the one named on the command line (default Main) and turns
-// typed lines into the engine's input, one command a line, until `quit` or the end of input
-// (shared/HOST.md). Tests drive the same class in-process through Register and Command.
+// typed lines into the engine's input, one command a line, until `quit` or the end of input.
+// Tests drive the same class in-process through Register and Command.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -104,7 +104,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job18_RoundStartShowsThreeGoalsAndPlayStartsWithAShield()
+	public void RoundStartShowsThreeGoalsAndPlayStartsWithAShield()
 	{
 		string save = HostRun.NewSave();
 		string o = HostRun.Run("Game", save, "show DailyGoalDlg", "wait 1.1", "show CountDown", "click CloseBtn OnBtnClick", "wait 1", "tree /MyCar1/Shield", "tree DailyGoalDlg", "show GameUI");
@@ -122,7 +122,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job19_DrivingScoresAddsRoadAheadRecyclesItBehindAndFillsIt()
+	public void DrivingScoresAddsRoadAheadRecyclesItBehindAndFillsIt()
 	{
 		PlayerCar car = Start();
 		Scene first = Scene.CurScene.PreScene;
@@ -138,7 +138,7 @@ public class GameLevelTests
 	[Theory]
 	[InlineData(1, "tilt 0.5", "tilt -0.5")]
 	[InlineData(0, "mouse down 0 -100", "mouse down -100 100")]
-	public void Job20_TiltOrTheWheelSteersAndTheRoadEdgeHurts(int gravity, string right, string left)
+	public void TiltOrTheWheelSteersAndTheRoadEdgeHurts(int gravity, string right, string left)
 	{
 		PlayerCar car = Start("{\"gravity\": " + gravity + "}", false);
 		C(right, gravity == 0 ? "click Wheel OnTouch" : "", "wait 2");
@@ -156,7 +156,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job21_TouchBoostsWhileNitroLastsAndSuperNitroDoublesForTheNitroTime()
+	public void TouchBoostsWhileNitroLastsAndSuperNitroDoublesForTheNitroTime()
 	{
 		PlayerCar car = Start();
 		float full = car.Nitro;
@@ -179,7 +179,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job22_BrakeHalvesTheSpeedUntilReleased()
+	public void BrakeHalvesTheSpeedUntilReleased()
 	{
 		PlayerCar car = Start();
 		C("click Brake OnTouch", "wait 1.1");
@@ -189,7 +189,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job23_GunsShootTheTargetAKillPaysAndBuyBulletRefills()
+	public void GunsShootTheTargetAKillPaysAndBuyBulletRefills()
 	{
 		PlayerCar car = Start();
 		NoTraps();
@@ -220,7 +220,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job24_TheMissileButtonLaunchesOneAtACar()
+	public void TheMissileButtonLaunchesOneAtACar()
 	{
 		PlayerCar car = Start();
 		NoTraps();
@@ -235,7 +235,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job25_TheShieldButtonBlocksDamageFor15Seconds()
+	public void TheShieldButtonBlocksDamageFor15Seconds()
 	{
 		PlayerCar car = Start("{\"shieldNum\": -23641}", false);
 		C("click Shield OnTouch");
@@ -248,7 +248,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job26_NpcCarsFollowStrikeFleeThrowBombsAndAreRecycledBehind()
+	public void NpcCarsFollowStrikeFleeThrowBombsAndAreRecycledBehind()
 	{
 		PlayerCar car = Start(null, false);
 		NoTraps();
@@ -279,7 +279,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job27_PickupsGoToThePlayerAndBombsAndBlocksHitNpcCars()
+	public void PickupsGoToThePlayerAndBombsAndBlocksHitNpcCars()
 	{
 		PlayerCar car = Start();
 		NoTraps();
@@ -312,7 +312,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job28_FiftyStarsRollTheRewardAndApplyIt()
+	public void FiftyStarsRollTheRewardAndApplyIt()
 	{
 		PlayerCar car = Start();
 		NoTraps();
@@ -342,7 +342,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job29_TheOfferedItemIsBoughtOrOpensTheBuyDialogWhenGoldIsShort()
+	public void TheOfferedItemIsBoughtOrOpensTheBuyDialogWhenGoldIsShort()
 	{
 		PlayerCar car = Start();
 		ShowItems offer = GameUI.Instance.transform.Find("ShowItem").GetComponent<ShowItems>();
@@ -366,7 +366,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job30_PauseAndEscapePauseResumeRestartAndMenuLeave()
+	public void PauseAndEscapePauseResumeRestartAndMenuLeave()
 	{
 		string o = HostRun.Run("Game", HostRun.NewSave(), "click CloseBtn OnBtnClick", "wait 1", "key Escape", "show ScoreTxt", "tree PauseDlg", "tree GameUI/Resume",
 			"wait 1", "show ScoreTxt", "click RESUME OnBtnClick", "wait 1", "show ScoreTxt", "tree PauseDlg",
@@ -379,7 +379,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job31_DeathOffersARevivalThenResultsGameOverAndTheRank()
+	public void DeathOffersARevivalThenResultsGameOverAndTheRank()
 	{
 		PlayerCar car = Start();
 		GameUI.Instance.Gold = 1000;
@@ -412,7 +412,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job32_KillsRevivesDistanceAndGoldRaiseTheirAchievements()
+	public void KillsRevivesDistanceAndGoldRaiseTheirAchievements()
 	{
 		PlayerCar car = Start();
 		foreach (int a in new[] { 0, 7, 14, 16 })
@@ -442,7 +442,7 @@ public class GameLevelTests
 	}
 
 	[Fact]
-	public void Job33_TipsThenHandHintsForWhatIsNotUsedYet()
+	public void TipsThenHandHintsForWhatIsNotUsedYet()
 	{
 		string save = HostRun.NewSave();
 		string o = HostRun.Run("Game", save, "click CloseBtn OnBtnClick", "wait 1", "tree Tips", "wait 5", "tree Tips", "show Hand", "touch 1", "wait 0.1", "tree Hand");

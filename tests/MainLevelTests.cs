@@ -13,7 +13,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job01_MainMenuSlidesInAndPointsAtAchievement()
+	public void MainMenuSlidesInAndPointsAtAchievement()
 	{
 		Boot("Main", "{\"gold\": 1234}");
 		Transform menu = At("/UIRoot/Camera/Anchor/MainMenu");
@@ -31,7 +31,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job02_HelpPagesFourWithOvershootAndBack()
+	public void HelpPagesFourWithOvershootAndBack()
 	{
 		Boot("Main");
 		Cmd("click Help", "wait 0.5");
@@ -62,7 +62,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job03_RankListsSavedScoresAndBackReturns()
+	public void RankListsSavedScoresAndBackReturns()
 	{
 		string save = HostRun.NewSave("{\"ranklist\": \"[{\\\"name\\\":\\\"Bob\\\",\\\"score\\\":300},{\\\"name\\\":\\\"Ann\\\",\\\"score\\\":50}]\"}");
 		string o = HostRun.Run("Main", save, "click Rank", "wait 1", "show RankDlg", "tree MainMenu/Play", "click RankDlg/BackBtn", "wait 1", "tree RankDlg", "tree MainMenu/Play");
@@ -72,7 +72,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job04_AchievementsListAndClaimOnce()
+	public void AchievementsListAndClaimOnce()
 	{
 		string save = HostRun.NewSave("{\"achievement.\": \"" + Ach("1|") + "\", \"killedNum\": 1, \"gold\": 100}");
 		// Row 1 sits at the screen's middle (480, 320), the rows 60 apart.
@@ -91,7 +91,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job05_SettingsSetsAndSavesVolumesAndControl()
+	public void SettingsSetsAndSavesVolumesAndControl()
 	{
 		string save = HostRun.NewSave("{\"volumemusic\": 0.0, \"volumesound\": 0.0}");
 		string o = HostRun.Run("Main", save, "click Settings", "wait 1", "slide Music/bar 0.6 OnMusicChange", "click Music", "click Sound", "click Touch",
@@ -104,14 +104,14 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job06_RateOpensVoteAddressAndCloses()
+	public void RateOpensVoteAddressAndCloses()
 	{
 		string o = HostRun.Run("Main", HostRun.NewSave(), "click Rate", "wait 1", "tree RateDlg/Glow", "click ConfirmBtn OnBtnClick", "wait 1", "tree RateDlg");
 		Assert.Contains("/RateDlg/Glow\nApplication.OpenURL https://example.com/vote\nno active object RateDlg", o);
 	}
 
 	[Fact]
-	public void Job07_FreeCoinsPayOnceEachAndCallback()
+	public void FreeCoinsPayOnceEachAndCallback()
 	{
 		string save = Boot("Main");
 		string o = Cmd("click Free", "wait 1", "click FacebookBtn OnBtnClick", "click FacebookBtn OnBtnClick", "click TwitterBtn OnBtnClick",
@@ -126,20 +126,20 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job08_MoreAsksTheServiceForGames()
+	public void MoreAsksTheServiceForGames()
 	{
 		Assert.Contains("Ad: more games", HostRun.Run("Main", HostRun.NewSave(), "click More"));
 	}
 
 	[Fact]
-	public void Job09_BackClosesPopupThenQuits()
+	public void BackClosesPopupThenQuits()
 	{
 		string o = HostRun.Run("Main", HostRun.NewSave(), "click Help", "wait 0.5", "key Escape", "wait 1", "tree HelpDlg", "tree MainMenu/Play", "key Escape", "tree MainMenu/Play");
 		Assert.EndsWith("no active object HelpDlg\n/UIRoot/Camera/Anchor/MainMenu/Play\nShow Taltetix Exit Ad\nAd: exit\nApplication.Quit\n", o);
 	}
 
 	[Fact]
-	public void Job10_DailySlotOncePerDayAfterFirstGame()
+	public void DailySlotOncePerDayAfterFirstGame()
 	{
 		Assert.Contains("no active object Slot", HostRun.Run("Main", HostRun.NewSave(), "wait 1", "tree Slot"));
 		string save = HostRun.NewSave("{\"first\": 256}");
@@ -149,7 +149,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job11_PlayLoadsSelectCar()
+	public void PlayLoadsSelectCar()
 	{
 		string o = HostRun.Run("Main", HostRun.NewSave(), "click Play", "tree SelectCar");
 		Assert.Contains("Loaded level SelectCar", o);
@@ -157,7 +157,7 @@ public class MainLevelTests
 	}
 
 	[Fact]
-	public void Job34_TestLevelEncryptsAndDecrypts()
+	public void TestLevelEncryptsAndDecrypts()
 	{
 		string[] lines = HostRun.Run("Test", HostRun.NewSave(), "quit").Split('\n');
 		int i = Array.IndexOf(lines, "hahaha, I'm Supper Man");

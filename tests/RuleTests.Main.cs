@@ -93,7 +93,7 @@ public class MainRuleTests
 		Assert.Equal(0, LocalDB.gold);
 	}
 
-	// GAPS slip 1: car n is bit n-1 of the unlock mask, also in Init.
+	// Car n is bit n-1 of the unlock mask, also in Init.
 	[Fact]
 	public void LocalDB_SelectedCarSurvivesRestartWhileNextCarLocked()
 	{
@@ -280,7 +280,7 @@ public class MainRuleTests
 		Assert.Equal(2, called);
 	}
 
-	// GAPS slip 3: the achievement popup's Start shows nothing; only the popup notification marks one reached.
+	// The achievement popup's Start shows nothing; only the popup notification marks one reached.
 	[Fact]
 	public void MainMenu_LeavesFirstBloodUnreachedUntilThePopup()
 	{
