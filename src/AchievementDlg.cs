@@ -23,23 +23,22 @@ public class AchievementDlg : BasePopupUI
 	{
 		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape) || UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Home))
 		{
-			IceEngine.Interfaces.IFacade instance = IceEngine.Patterns.Facade.Instance;
-			((IceEngine.Interfaces.INotifier)instance).SendNotification(0);
+			IceEngine.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
 		}
 
 		if (UnityEngine.Input.GetMouseButtonDown(0))
 		{
 			mouseDownY = UnityEngine.Input.mousePosition.y;
-			AchievementItem achievementItem = (AchievementItem)null;
-			float num = 0.0f;
+			AchievementItem achievementItem = null;
+			float itemScreenY = 0.0f;
 			for (int index = this.items.Count - 1; index >= 0; --index)
 			{
 				achievementItem = this.items[index];
-				num = UnityEngine.Camera.mainCamera.WorldToScreenPoint(achievementItem.getTransPos()).y;
+				itemScreenY = UnityEngine.Camera.mainCamera.WorldToScreenPoint(achievementItem.getTransPos()).y;
 
 				// Only the vertical screen position is tested, and only the first matching row
 				// from the end of the list is scaled.
-				if (mouseDownY > num - itemHalfH && mouseDownY < num + itemHalfH)
+				if (mouseDownY > itemScreenY - itemHalfH && mouseDownY < itemScreenY + itemHalfH)
 				{
 					achievementItem.mouseDownScale();
 					return;
@@ -48,26 +47,26 @@ public class AchievementDlg : BasePopupUI
 		}
 		else if (UnityEngine.Input.GetMouseButtonUp(0))
 		{
-			float num1 = UnityEngine.Input.mousePosition.y;
-			mouseDisY = num1 - mouseDownY;
+			float mouseUpY = UnityEngine.Input.mousePosition.y;
+			mouseDisY = mouseUpY - mouseDownY;
 			// A release more than 10 pixels above or below the press counts as a drag. Rows still
 			// restore their scale, but nothing is claimed.
-			bool flag = (double)System.Math.Abs(mouseDisY) < 10.0;
-			AchievementItem achievementItem = (AchievementItem)null;
-			float num2 = 0.0f;
+			bool isTap = System.Math.Abs(mouseDisY) < 10.0;
+			AchievementItem achievementItem = null;
+			float itemScreenY = 0.0f;
 			for (int index = items.Count - 1; index >= 0; --index)
 			{
 				achievementItem = this.items[index];
 				achievementItem.mouseUpScale();
-				if (flag)
+				if (isTap)
 				{
-					num2 = UnityEngine.Camera.mainCamera.WorldToScreenPoint(achievementItem.getTransPos()).y;
+					itemScreenY = UnityEngine.Camera.mainCamera.WorldToScreenPoint(achievementItem.getTransPos()).y;
 					//松手
-					if (num1 > num2 - itemHalfH && num1 < num2 + itemHalfH && LocalDB.IsAchievementNotReceived(achievementItem.idx - 1))
+					if (mouseUpY > itemScreenY - itemHalfH && mouseUpY < itemScreenY + itemHalfH && LocalDB.IsAchievementNotReceived(achievementItem.idx - 1))
 					{
-						achievementItem.valid = 2;
+						achievementItem.valid = Global.ACHIEVEMENT_REACHED;
 						// Stored in both the row and LocalDB before the reward is paid.
-						LocalDB.setAchievementValid(achievementItem.idx - 1, 2);
+						LocalDB.setAchievementValid(achievementItem.idx - 1, Global.ACHIEVEMENT_REACHED);
 						receiveReward(achievementItem.idx - 1);
 					}
 				}
@@ -85,29 +84,29 @@ public class AchievementDlg : BasePopupUI
 
 	public void UpdateItems()
 	{
-		UnityEngine.Transform transform = ((UnityEngine.Component)this).transform;
-		UnityEngine.GameObject gameObject1 = ((UnityEngine.Component)transform.Find("Panel/Item")).gameObject;
-		gameObject1.SetActiveRecursively(false);
+		UnityEngine.Transform transform = this.transform;
+		UnityEngine.GameObject itemTemplate = transform.Find("Panel/Item").gameObject;
+		itemTemplate.SetActiveRecursively(false);
 
 		//初始化
-		if ((UnityEngine.Object)this.gold == (UnityEngine.Object)null)
+		if (this.gold == null)
 		{
-			this.gold = ((UnityEngine.Component)transform.Find("Gold")).GetComponent<UILabel>();
-			IceItemContainer component = ((UnityEngine.Component)transform.Find("Panel/Content")).GetComponent<IceItemContainer>();
-			component.ClearAllItems();
-			AchievementItem achievementItem = (AchievementItem)null;
+			this.gold = transform.Find("Gold").GetComponent<UILabel>();
+			IceItemContainer container = transform.Find("Panel/Content").GetComponent<IceItemContainer>();
+			container.ClearAllItems();
+			AchievementItem achievementItem = null;
 
 			for (int index = 1; index <= Global.ACHIEVEMENT_NAMES.Length; ++index)
 			{
-				achievementItem = new AchievementItem(((UnityEngine.GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)gameObject1)).transform);
-				achievementItem.parent = component.transform;
+				achievementItem = new AchievementItem(((UnityEngine.GameObject)UnityEngine.Object.Instantiate(itemTemplate)).transform);
+				achievementItem.parent = container.transform;
 				// idx counts from 1, while LocalDB and the gold table are indexed from 0.
 				achievementItem.idx = index;
 				this.items.Add(achievementItem);
 			}
 
-			component.sortByName = true;
-			component.Reposition();
+			container.sortByName = true;
+			container.Reposition();
 			// Half the screen-space gap between the first two rows, measured after Reposition, so
 			// at least two achievements are needed. For example, rows at y 400 and 340 give 30, so
 			// the first row takes presses between 370 and 430.
@@ -122,7 +121,7 @@ public class AchievementDlg : BasePopupUI
 
 	public void UpdateGold()
 	{
-		if ((UnityEngine.Object)this.gold == (UnityEngine.Object)null)
+		if (this.gold == null)
 			return;
 
 		this.gold.text = "$" + LocalDB.gold.ToString();
@@ -131,20 +130,19 @@ public class AchievementDlg : BasePopupUI
 	private void OnClick()
 	{
 		IceEngine.Interfaces.IFacade instance = IceEngine.Patterns.Facade.Instance;
-		SoundManager.PlaySound(0, -1f, false, 0f);
-		UnityEngine.GameObject gameObject = ((UnityEngine.Component)UICamera.lastHit.collider).gameObject;
+		SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.click, -1f, false, 0f);
+		UnityEngine.GameObject gameObject = UICamera.lastHit.collider.gameObject;
 		// Every click plays the sound, but only BackBtn closes the screen.
-		if (!((UnityEngine.Object)gameObject).name.Equals("BackBtn"))
+		if (!gameObject.name.Equals("BackBtn"))
 			return;
-		((IceEngine.Interfaces.INotifier)instance).SendNotification(0);
+		instance.SendNotification(Notifications.SHOW_MAIN);
 		Hide();
 	}
 
 	public override void RemoveSelf()
 	{
 		base.RemoveSelf();
-		IceEngine.Interfaces.IFacade instance = IceEngine.Patterns.Facade.Instance;
-		((IceEngine.Interfaces.INotifier)instance).SendNotification(0);
+		IceEngine.Patterns.Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
 		this.enabled = false;
 	}
 
