@@ -21,10 +21,10 @@ public class NotEnoughGoldDlg : ConfirmDlg
     {
         base.Show();
         CommonUtil.SetActiveSelf(content.Find("Title").gameObject, showTitle);
-        var component = content.Find("Str").GetComponent<UILabel>();
+        var label = content.Find("Str").GetComponent<UILabel>();
         // The default all-zero Color stands for "not given" and falls back to white.
-        component.color = color == new Color() ? Color.white : color;
-        component.text = text;
+        label.color = color == new Color() ? Color.white : color;
+        label.text = text;
         countDown = content.Find("CountDown").GetComponent<UILabel>();
         _count = 2;
         countDown.text = "2";

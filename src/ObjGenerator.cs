@@ -19,7 +19,7 @@ public class ObjGenerator : MonoBehaviour {
 	void Update () {
 		float now = Time.time;
 		while(ends.Count > 0 && ends[0] <= now) {
-			Let(0);
+			DestroyCopy(0);
 		}
 		if(prefabs.Length == 0 || now < next) {
 			return;
@@ -32,11 +32,11 @@ public class ObjGenerator : MonoBehaviour {
 	
 	void OnDisable () {
 		while(objs.Count > 0) {
-			Let(0);
+			DestroyCopy(0);
 		}
 	}
 	
-	private void Let(int i) {
+	private void DestroyCopy(int i) {
 		Destroy(objs[i]);
 		objs.RemoveAt(i);
 		ends.RemoveAt(i);

@@ -40,10 +40,10 @@ public class ReviveDlg : ConfirmDlg
         base.Show();
         if (num == null)
         {
-            var withname = transform.Find("Content");
-            num = withname.Find("Num").GetComponent<UILabel>();
-            withname.Find("Revive").gameObject.SetActive(true);
-            withname.Find("Revive_IAP").gameObject.SetActive(false);
+            var contentTrans = transform.Find("Content");
+            num = contentTrans.Find("Num").GetComponent<UILabel>();
+            contentTrans.Find("Revive").gameObject.SetActive(true);
+            contentTrans.Find("Revive_IAP").gameObject.SetActive(false);
         }
         CountDown = 15;
         timer1 = IceTimer.Start(1f, 15, () => CountDown--, () =>

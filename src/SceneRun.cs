@@ -58,15 +58,15 @@ public class SceneRun : MonoBehaviour {
 	public void StartTurn() {
 		isTweening = true;
 		var v = car.localPosition;
-		var  i = Random.Range(car_move_x_range.x, car_move_x_range.y);
-		var ang = v.x - i;
+		var  targetX = Random.Range(car_move_x_range.x, car_move_x_range.y);
+		var dx = v.x - targetX;
 		// Travel as a fraction of the whole range: 0 for no move, 1 for edge to edge, so a range
 		// of 0..4 and a move of 2 gives 0.5.
-		var scale = (ang < 0 ? -ang : ang) / (car_move_x_range.y - car_move_x_range.x);
-		v.x = i;
+		var scale = (dx < 0 ? -dx : dx) / (car_move_x_range.y - car_move_x_range.x);
+		v.x = targetX;
 		
 		// Yaw 270 is straight ahead; the car turns 5 degrees toward its travel direction.
-		Go.to(car, Mathf.Lerp(.3f, 1f, scale), new GoTweenConfig().localRotation(Quaternion.Euler(new Vector3(0, ang < 0 ? 265 : 275, 0))));
+		Go.to(car, Mathf.Lerp(.3f, 1f, scale), new GoTweenConfig().localRotation(Quaternion.Euler(new Vector3(0, dx < 0 ? 265 : 275, 0))));
 		car.localPositionTo(Mathf.Lerp(.5f, 3f, scale), v).setOnCompleteHandler((c) => {
 			Go.to(car, .3f, new GoTweenConfig().localRotation(Quaternion.Euler(new Vector3(0, 270, 0))).onComplete((cc) => {
 				isTweening = false;

@@ -106,7 +106,7 @@ public class UIMediator : Mediator {
     public override void HandleNotification (INotification notification) {
         object data = notification.Body;
         int name = notification.Name;
-        Action body = notification.Action;
+        Action onClose = notification.Action;
         switch(name) {
             case Notifications.SHOW_MAIN:
                 this.main.Show();
@@ -129,7 +129,7 @@ public class UIMediator : Mediator {
                 break;
 
             case Notifications.SHOW_SLOT:
-                slot.Show(body);
+                slot.Show(onClose);
                 break;
 
             case Notifications.SHOW_HELP:
