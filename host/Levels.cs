@@ -70,7 +70,7 @@ static class Levels
 		dlg.btnMoveSpeed = 1;
 		dlg.garage = N(null, "Garage").AddComponent<Garage>();
 		dlg.garage.loader = N(panel, "ObjLoader").AddComponent<ObjLoader>();
-		for (int i = 1; i <= 6; i++)
+		for (int i = 1; i <= Global.MAX_CAR_NUM; i++)
 			P("ShowCars/Car" + i);
 	}
 
@@ -125,7 +125,7 @@ static class Levels
 		road[0].NextScenes = new[] { road[1].gameObject };
 		road[1].NextScenes = new[] { road[0].gameObject };
 		GameObject heal = P("Game/HealFx");
-		for (int i = 1; i <= 6; i++)
+		for (int i = 1; i <= Global.MAX_CAR_NUM; i++)
 		{
 			PlayerCar car = Car<PlayerCar>("MyCar/Car" + i, 30, 0, 0);
 			car.MaxBulletNum = 200;

@@ -285,7 +285,7 @@ public abstract class Car : MonoBehaviour
             if (shadowTrans != null)
             {
                 // At performance level 0 the shadow object is destroyed, so shadow stays null.
-                if (Global.PF_LV == 0)
+                if (Global.PF_LV == Global.PL_LOW)
                 {
                     Destroy(shadowTrans.gameObject);
                 }
@@ -822,7 +822,7 @@ public abstract class Car : MonoBehaviour
         while (showerNum-- > 0)
         {
             // At performance level 0 only the first explosion prefab is used.
-            if (Global.PF_LV == 0)
+            if (Global.PF_LV == Global.PL_LOW)
             {
                 expoPrb = Explosion[0];
             }

@@ -69,7 +69,7 @@ public class ConfirmDlg : BasePopupUI
 
     public void OnBtnClick()
     {
-        SoundManager.PlaySound(0, -1, false, 0);
+        SoundManager.PlaySound((int)Global.GAME_SOUND.click, -1, false, 0);
         // Dispatch uses the last collider NGUI hit, so this must be called from a click on one of
         // this dialog's buttons.
         var name = UICamera.lastHit.collider.gameObject.name;

@@ -149,9 +149,9 @@ public class DailyGoalDlg : ConfirmDlg
             var game = Game.Instance;
             if (game!=null)
             {
-                // Leaving the pre-round dialog starts play by setting state 2 and applying a
+                // Leaving the pre-round dialog starts play by setting GS_Play and applying a
                 // shield.
-                game.state = 2;
+                game.state = GameState.GS_Play;
                 PlayerCar.instance.StartShield(false);
             }
         }

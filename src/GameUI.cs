@@ -67,7 +67,7 @@ public class GameUI : MonoBehaviour
 			// setter again, which clamps it to 1.
 			if(_star == 50) {
 				Go.to(this, 2f, new GoTweenConfig().intProp("Star", 0, false));
-				Facade.Instance.SendNotification(31);
+				Facade.Instance.SendNotification(Notifications.SHOW_REWARD);
 			}
 		}
 	}
@@ -178,14 +178,12 @@ public class GameUI : MonoBehaviour
 		mainCamera = UICamera.mainCamera;
 		
 		// Indices 2..4 match the speed-up, brake and missile hints in HandPointer.HELP_CONTENTS.
-		HandPointer.Positions[2] = new Vector3(30f, -60f, 0f);	//SpeedUpPosition
-		HandPointer.Positions[3] = cacheTransform.Find("Brake").localPosition;			//BrakePosition
-		HandPointer.Positions[4] = missile.localPosition;						//Missile
+		HandPointer.Positions[LocalDB.FIRST_USE_SPEEDUP] = new Vector3(30f, -60f, 0f);	//SpeedUpPosition
+		HandPointer.Positions[LocalDB.FIRST_USE_BRAKE] = cacheTransform.Find("Brake").localPosition;			//BrakePosition
+		HandPointer.Positions[LocalDB.FIRST_USE_MISSILE] = missile.localPosition;						//Missile
 		
 
-		bool isOpenG = false;
-		isOpenG = LocalDB.useGravity;
-		if(isOpenG) {
+		if(LocalDB.useGravity) {
 			// With gravity steering the wheel is hidden, so isOnWheel is never set by a touch on
 			// it.
 			Wheel.SetActiveRecursively(false);
@@ -213,9 +211,9 @@ public class GameUI : MonoBehaviour
 		if(Game.Instance.state != GameState.DIE) {
 			if(Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home)) {
 				if(Global.GAME_PAUSE) {
-					Facade.Instance.SendNotification(20);
+					Facade.Instance.SendNotification(Notifications.RESUME_GAME);
 				} else {
-					Facade.Instance.SendNotification(21);
+					Facade.Instance.SendNotification(Notifications.PAUSE_GAME);
 				}				
 			}
 		}
@@ -294,11 +292,11 @@ public class GameUI : MonoBehaviour
 		GameObject go = UICamera.lastHit.collider.gameObject;
 		switch(go.name) {
 			case "Pause":
-				Facade.Instance.SendNotification(21);
+				Facade.Instance.SendNotification(Notifications.PAUSE_GAME);
 				break;
 			
 			case "Resume":
-				Facade.Instance.SendNotification(20);
+				Facade.Instance.SendNotification(Notifications.RESUME_GAME);
 				break;
 			
 			case "BuyBullet":
@@ -353,10 +351,10 @@ public class GameUI : MonoBehaviour
 				break;
 			
 			case "ShowItem":
-				// If gold is short, notification 40 is sent with the item index instead of making
+				// If gold is short, SHOW_BUY_ITEM_DLG is sent with the item index instead of making
 				// the purchase.
 				if(LocalDB.gold < Global.SHOW_ITEM_PRICE[showItem.CurIdx]) {
-					Facade.Instance.SendNotification(40, showItem.CurIdx);
+					Facade.Instance.SendNotification(Notifications.SHOW_BUY_ITEM_DLG, showItem.CurIdx);
 				} else {
 					BuyItem(showItem.CurIdx);
 				}
@@ -380,15 +378,15 @@ public class GameUI : MonoBehaviour
 			break;
 			
 		case 6:
-			PlayerCar.instance.UseItem(2);
+			PlayerCar.instance.UseItem(Global.ITEM_MEDICINE);
 			break;
 			
 		case 7:
-			PlayerCar.instance.UseItem(5);
+			PlayerCar.instance.UseItem(Global.ITEM_SUPERNITRO);
 			break;
 		}
 		showItem.Hide(true);
-		SoundManager.PlaySound(6, -1f, false, 0f);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.prop, -1f, false, 0f);
 	}
 
 	private void UseMissile() {
@@ -396,11 +394,11 @@ public class GameUI : MonoBehaviour
 			return;
 		}
 		PlayerCar.instance.AutoLaunchMissile = true;			//也可以按住一直发射
-		// Notification 34 is sent only the first time a missile is used, then tip 4 is marked as
+		// HIDE_HAND is sent only the first time a missile is used, then FIRST_USE_MISSILE is marked as
 		// seen.
-		if(LocalDB.GetFirst(4)) {
-			Facade.Instance.SendNotification(34);	
-			LocalDB.SetFirst(4);	
+		if(LocalDB.GetFirst(LocalDB.FIRST_USE_MISSILE)) {
+			Facade.Instance.SendNotification(Notifications.HIDE_HAND);	
+			LocalDB.SetFirst(LocalDB.FIRST_USE_MISSILE);	
 		}
 	}
 	
@@ -535,7 +533,7 @@ class BulletClip {
 	private	const float bulletW = 20, bulletH = 6;
 	private	const float MAX_BULLET_NUM = 12;
 
-	private	int max = 2147483647;
+	private	int max = int.MaxValue;
 	public BulletClip(Transform trans) {
 		curLb = trans.Find("Cur").GetComponent<UILabel>();
 		maxLb = trans.Find("Max").GetComponent<UILabel>();
@@ -575,19 +573,19 @@ public class UIEffect {
 		trans.gameObject.SetActiveSelf(true);
 		// The pool size depends on performance level: 4 at level 2, 3 at level 1, otherwise 2. The
 		// prefab itself counts as one of them.
-		int idx = 2;
-		if(Global.PF_LV == 2) {
-			idx = 4;
-		} else if(Global.PF_LV == 1) {
-			idx = 3;
+		int poolSize = 2;
+		if(Global.PF_LV == Global.PL_HIGH) {
+			poolSize = 4;
+		} else if(Global.PF_LV == Global.PL_NORMAL) {
+			poolSize = 3;
 		}
 		
 		GameObject prefeb = trans.Find("GatherStar").gameObject;
 		starEndPos = prefeb.transform.position; 
-		SafeObjPool<GameObject>.Init(E_STAR, idx, false);
+		SafeObjPool<GameObject>.Init(E_STAR, poolSize, false);
 		SafeObjPool<GameObject>.Add(E_STAR, prefeb);
-		// The pre-decrement makes idx - 1 copies, which together with the prefab fills the pool.
-		while(--idx > 0) {
+		// The pre-decrement makes poolSize - 1 copies, which together with the prefab fills the pool.
+		while(--poolSize > 0) {
 			GameObject go = GameObject.Instantiate(prefeb) as GameObject;
 			go.name = prefeb.name;
 			go.active = false;

@@ -16,13 +16,13 @@ public class Garage : MonoBehaviour {
 		set {
 			// Wraps around the range 1..6, so 0 gives 6 and 7 gives 1; a new car is loaded only
 			// when the index changes.
-			value = value < 1 ? 6 : (value > 6 ? 1 : value);
+			value = value < 1 ? Global.MAX_CAR_NUM : (value > Global.MAX_CAR_NUM ? 1 : value);
 			if(value != _idx) {
 				_idx = value;
 				if(car != null) {
 					Destroy(car.gameObject);
 				}
-				loader.Load("ShowCars/Car" + _idx, loadComplete);
+				loader.Load(Global.SHOW_CAR_RES_PATH + _idx, loadComplete);
 			}
 		}
 	}

@@ -20,7 +20,7 @@ public class HelpDlg : BasePopupUI {
 	
 	void Update () {
 		if(Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home)) {	
-			Facade.Instance.SendNotification(0);
+			Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
 		}	
 		
 		if(panel != null) {
@@ -52,7 +52,7 @@ public class HelpDlg : BasePopupUI {
 	
 	public override void RemoveSelf() {
 		base.RemoveSelf();
-		Facade.Instance.SendNotification(0);
+		Facade.Instance.SendNotification(Notifications.SHOW_MAIN);
 	}
 	
 	private int idx {
@@ -89,11 +89,11 @@ public class HelpDlg : BasePopupUI {
 	
 	private void OnClick() {
 	    IFacade facade = Facade.Instance;
-		SoundManager.PlaySound(0, -1f, false, 0f);
+		SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.click, -1f, false, 0f);
 		string name = UICamera.lastHit.collider.gameObject.name;
 		switch(name) {
 		case "BackBtn":
-			facade.SendNotification(2);
+			facade.SendNotification(Notifications.HIDE_HELP);
 			break;
 			
 		case "LeftBtn":

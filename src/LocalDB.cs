@@ -59,17 +59,17 @@ public sealed class LocalDB  {
             readDailyGoals();
 			// New players start with 5000 coins. From here gold lives in memory and is written
 			// back only by save().
-			gold = PlayerPrefs.GetInt(GOLD, 5000);; //初始游戏币
+			gold = PlayerPrefs.GetInt(GOLD, 5000); //初始游戏币
             first = PlayerPrefs.GetInt(FIRST, 0);
             _hasInit = true;
             _selectCar = PlayerPrefs.GetInt(SELECT_CAR, 0);
             // Falls back to car 0 when the stored car n's bit n-1 is not set in the unlock mask.
             _selectCar = ((1 << (_selectCar - 1)) & unlockCar) != 0 ? _selectCar : 0; //默认选中第一辆车
             
-            string jsonStr = PlayerPrefs.GetString(ACHIEVEMENT, null);
+            string achievementStr = PlayerPrefs.GetString(ACHIEVEMENT, null);
             // The saved form is one digit and a bar per entry, so 20 entries of "0|" make 40
             // characters. Any other length, including a two-digit value, resets every entry.
-            if (jsonStr == null || jsonStr.Length != AchievementValid.Length * 2)
+            if (achievementStr == null || achievementStr.Length != AchievementValid.Length * 2)
             {
                 InitAchevement();
             }
@@ -78,7 +78,7 @@ public sealed class LocalDB  {
                 char[] splitChars = new char[] { '|' };
                 // The trailing bar leaves an empty last piece, and RemoveEmptyEntries drops it so
                 // the count can match 20.
-                string[] ss = jsonStr.Split(splitChars, StringSplitOptions.RemoveEmptyEntries);
+                string[] ss = achievementStr.Split(splitChars, StringSplitOptions.RemoveEmptyEntries);
                 if (AchievementValid.Length == ss.Length)
                 {
                     for (int i = 0; i < ss.Length; ++i)
@@ -277,9 +277,9 @@ public sealed class LocalDB  {
 			rankList.Sort(_compareTo);
 			
 			// Keeps the top 100 after sorting. With 103 entries, indices 100–102 are dropped.
-			int beyond = rankList.Count - 100;
+			int beyond = rankList.Count - Global.MAX_RANK_SIZE;
 			if(beyond > 0) { //只保存前100位
-				rankList.RemoveRange(100, beyond);
+				rankList.RemoveRange(Global.MAX_RANK_SIZE, beyond);
 			}
 			
 			// This is set in PlayerPrefs without a Save call, so it reaches disk on the next Save
@@ -367,11 +367,11 @@ public sealed class LocalDB  {
         
         public static bool IsAchievementNotReached(int idx)
         {
-            return getAchievementValid(idx) == 0;
+            return getAchievementValid(idx) == Global.ACHIEVEMENT_NOT_REACHED;
         }
         public static bool IsAchievementNotReceived(int idx)
         {
-            return getAchievementValid(idx) == 1;
+            return getAchievementValid(idx) == Global.ACHIEVEMENT_NOT_RECEIVED;
         }
 
         #region 一些记录，用来判断是否可以激活一些成就
@@ -396,38 +396,38 @@ public sealed class LocalDB  {
         {
             switch (idx)
             {
-                case 0:
+                case Global.AT_FIRST_BLOOD:
                     // Progress is capped at the target: 130 kills against a target of 100 reports
                     // 100.
                     return KilledNum > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : KilledNum;
-                case 1:
-                case 2:
-                case 3:
-                case 4:
+                case Global.AT_DOOM_MAJOR:
+                case Global.AT_DOOM_GENERAL:
+                case Global.AT_DOOM_DUKE:
+                case Global.AT_GOD_LIKE:
                     return KilledNum > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : KilledNum;
-                case 5:
-                case 6:
+                case Global.AT_DEVIL:
+                case Global.AT_SATAN:
                     return KilledNumInARound > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : KilledNumInARound;
-                case 7:
+                case Global.AT_FIRST_REVIVE:
                     return totalRevive > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : totalRevive;
-                case 8:
+                case Global.AT_SPIRIT:
                     return reviveInARound > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : reviveInARound;
-                case 9:
-                case 10:
+                case Global.AT_100_REVIVE:
+                case Global.AT_1000_REVIVE:
                     return totalRevive > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : totalRevive;
-                case 11:
-                case 12:
-                case 13:
+                case Global.AT_POLICE:
+                case Global.AT_HUMMER:
+                case Global.AT_TRUCK:
                     // These achievements always report 0 progress here.
                     return 0;
-                case 14:
-                case 15:
+                case Global.AT_WEALTHY:
+                case Global.AT_MULTIMILLIONAIRE:
                     return gold > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : gold;
-                case 16:
-                case 17:
-                case 18:
+                case Global.AT_5_KM:
+                case Global.AT_50_KM:
+                case Global.AT_200_KM:
                     return driveInARound > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : driveInARound;
-                case 19:
+                case Global.AT_GOD_DRIVER:
                     return totalDrive > Global.ACHIEVEMENT_NUM[idx] ? Global.ACHIEVEMENT_NUM[idx] : totalDrive;
                 default:
                     return 0;
@@ -535,15 +535,15 @@ public sealed class LocalDB  {
 
                 // The higher target is checked first, so a single change raises at most one of the
                 // two achievements.
-                if (value >= Global.ACHIEVEMENT_NUM[15])
+                if (value >= Global.ACHIEVEMENT_NUM[Global.AT_MULTIMILLIONAIRE])
                 {
-                    if (IsAchievementNotReached(15))
-                        Facade.Instance.SendNotification(9, 15);
+                    if (IsAchievementNotReached(Global.AT_MULTIMILLIONAIRE))
+                        Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_MULTIMILLIONAIRE);
                 }
-                else if (value >= Global.ACHIEVEMENT_NUM[14])
+                else if (value >= Global.ACHIEVEMENT_NUM[Global.AT_WEALTHY])
                 {
-                    if (IsAchievementNotReached(14))
-                        Facade.Instance.SendNotification(9, 14);
+                    if (IsAchievementNotReached(Global.AT_WEALTHY))
+                        Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_WEALTHY);
                 }
 			}
 		}

@@ -89,7 +89,7 @@ public class MainMenu : BaseUI
 		FacadeListener.PaymentSuccessEvent -= OnPaymentSuccess;
 		FacadeListener.PaymentSuccessEvent += OnPaymentSuccess;
 		
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = Global.FRAME_RATE;
 		ShowBanner();
 		
 		Transform trans = transform;
@@ -128,8 +128,8 @@ public class MainMenu : BaseUI
 		// The hand pointer's two positions sit 30 units above the Achievement button.
 		Vector3 pos = achievement.localPosition;
 		pos.y += 30;
-		HandPointer.Positions[0] = pos;
-		HandPointer.Positions[1] = pos;
+		HandPointer.Positions[LocalDB.FIRST_OPEN_ACHIEVEMENT] = pos;
+		HandPointer.Positions[LocalDB.FIRST_GET_ACHIEVEMENT] = pos;
 
         Facade.Instance.RegisterMediator(new UIMediator());
     }
@@ -144,7 +144,7 @@ public class MainMenu : BaseUI
         scenes.Show();
 
         base.Show();
-        EffectGen.SetActiveRecursively(Global.PF_LV==2);
+        EffectGen.SetActiveRecursively(Global.PF_LV==Global.PL_HIGH);
 		// The title starts at three times its size and springs back to its stored scale.
 		title.localScale = titleScale*3;
 		Go.to(title,1,new GoTweenConfig().scale(titleScale,false).setEaseType(GoEaseType.ElasticOut));
@@ -241,9 +241,9 @@ public class MainMenu : BaseUI
             {
 				play.localPositionTo(0.15f, originPosition[play]);
 
-				if(LocalDB.GetFirst(0))
+				if(LocalDB.GetFirst(LocalDB.FIRST_OPEN_ACHIEVEMENT))
 				{
-					Facade.Instance.SendNotification(Notifications.SHOW_HAND, 0);
+					Facade.Instance.SendNotification(Notifications.SHOW_HAND, LocalDB.FIRST_OPEN_ACHIEVEMENT);
 				}
             }, null, true);
         }
@@ -287,9 +287,9 @@ public class MainMenu : BaseUI
 			case "Achievement":
 				// Opening achievements clears the first-run flag, so the hand prompt stops
 				// showing.
-				if(LocalDB.GetFirst(0))
+				if(LocalDB.GetFirst(LocalDB.FIRST_OPEN_ACHIEVEMENT))
 				{
-					LocalDB.SetFirst(0);
+					LocalDB.SetFirst(LocalDB.FIRST_OPEN_ACHIEVEMENT);
 				}
 				facade.SendNotification(Notifications.SHOW_ACHIEVEMENT);
 				break;

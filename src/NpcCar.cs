@@ -92,18 +92,18 @@ public class NpcCar : Car
 	}
 		
 	public void UseItem(int id){
-		int snd = 6;		//magic num
+		int snd = (int)Global.GAME_SOUND.prop;
 		switch(id){
 			case Global.ITEM_LAND_MINE:
 				if(_state != SB_STRIKE){
-					snd = 14;
+					snd = (int)Global.GAME_SOUND.bomb;
 					Random.seed ++;
 					HP = _hp - Game.Instance.LANDMINE_POWER * Random.Range(0.3f, 0.6f);
 				}
 				break;
 			case Global.ITEM_STAR_BOMB:
 				if(_state != SB_STRIKE){
-					snd = 14;
+					snd = (int)Global.GAME_SOUND.bomb;
 					HP = _hp - Game.Instance.STARBOMB_POWER * Random.Range(0.25f, 0.5f);
 				}								
 				break;
@@ -112,7 +112,7 @@ public class NpcCar : Car
 				if(_state != SB_STRIKE){
 					state = SB_ESCAPE;			
 								
-					snd = 13;
+					snd = (int)Global.GAME_SOUND.electricity;
 												
 					ShowBlueFire(Random.Range(1, 3));
 						
@@ -152,20 +152,20 @@ public class NpcCar : Car
 			// KilledNum persists across rounds; exact equality means each milestone notification
 			// fires once, at the kill that reaches it.
 			int totalnum = ++LocalDB.KilledNum;
-			if(totalnum == Global.ACHIEVEMENT_NUM[4])
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 4);
-			else if(totalnum == Global.ACHIEVEMENT_NUM[3])
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 3);
-			else if(totalnum == Global.ACHIEVEMENT_NUM[2])
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 2);
-			else if(totalnum == Global.ACHIEVEMENT_NUM[1]){
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 1);
+			if(totalnum == Global.ACHIEVEMENT_NUM[Global.AT_GOD_LIKE])
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_GOD_LIKE);
+			else if(totalnum == Global.ACHIEVEMENT_NUM[Global.AT_DOOM_DUKE])
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_DOOM_DUKE);
+			else if(totalnum == Global.ACHIEVEMENT_NUM[Global.AT_DOOM_GENERAL])
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_DOOM_GENERAL);
+			else if(totalnum == Global.ACHIEVEMENT_NUM[Global.AT_DOOM_MAJOR]){
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_DOOM_MAJOR);
 			}
 			
-			if(++LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[6])
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 6);
-			else if(LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[5])
-				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 5);
+			if(++LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[Global.AT_SATAN])
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_SATAN);
+			else if(LocalDB.killedInARound == Global.ACHIEVEMENT_NUM[Global.AT_DEVIL])
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_DEVIL);
 		}
 	}
 
@@ -288,7 +288,7 @@ public class NpcCar : Car
 		float absL = l < 0 ? -l : l;
 		// A car left more than 160 units behind the player is recycled, and the rest of this
 		// frame's logic is skipped.
-		if(l < -160){			
+		if(l < -Global.NPC_DISPOSE_DIS){			
 			Dispose();
 			return;
 		}
@@ -401,7 +401,7 @@ public class NpcCar : Car
 		}else{
 			turnTime = 0;
 		}
-		// hasHurt only lasts for one AI frame after a bullet hit.
+		// hasHurt only lasts for one AI frame after a bullet or missile hit.
 		hasHurt = false;
 	}
 	
@@ -474,7 +474,7 @@ public class NpcCar : Car
 			HP -= hit.power;
 		hasHurt = true;		
 		if(_hp <= 0){
-			SoundManager.PlaySound(10);			
+			SoundManager.PlaySound((int)Global.GAME_SOUND.monsterkill);			
 			GameUI.Instance.ShowKill();
 		}
 	}

@@ -102,15 +102,15 @@ public class PlayerCar : Car
 					return;
 				}
 				
-				if (LocalDB.GetFirst(2))
+				if (LocalDB.GetFirst(LocalDB.FIRST_USE_SPEEDUP))
 				{
-					Facade.Instance.SendNotification(34);
-					LocalDB.SetFirst(2);
+					Facade.Instance.SendNotification(Notifications.HIDE_HAND);
+					LocalDB.SetFirst(LocalDB.FIRST_USE_SPEEDUP);
 				}
 				
 				// Boost is 1.5 times the default speed; it stays on while speedFx is active, and
 				// DoNormal uses that flag to drain nitro.
-				Speed = DefaultSpeed * 1.5f;
+				Speed = DefaultSpeed * Global.SPEED_UP_RATE;
 				ShowSpeedFx(true);
 			}
 		}
@@ -137,10 +137,10 @@ public class PlayerCar : Car
 			name = "MyCar" + _idx;
 			int idx = _idx - 1;
 			float upgradePower = 0.1f;
-			MaxHp = (int)(Global.CAR_LIFE[idx] * 0.5f + Global.CAR_LIFE[idx] * upgradePower * LocalDB.getCarLifeLv(_idx));
-			Handling = Global.CAR_HANDLING[idx] * 0.5f + Global.CAR_HANDLING[idx] * upgradePower * LocalDB.getCarHandlingLv(_idx);
-			NitroTime = Global.CAR_NITRO_TIME[idx] * 0.5f + Global.CAR_NITRO_TIME[idx] * upgradePower * LocalDB.getCarNitroLv(_idx);
-			Power = Global.CAR_FIREPOWER[idx] * 0.5f + Global.CAR_FIREPOWER[idx] * upgradePower * LocalDB.getCarFirepowerLv(_idx);
+			MaxHp = (int)(Global.CAR_LIFE[idx] * Global.START_CAR_PROP_RATE + Global.CAR_LIFE[idx] * upgradePower * LocalDB.getCarLifeLv(_idx));
+			Handling = Global.CAR_HANDLING[idx] * Global.START_CAR_PROP_RATE + Global.CAR_HANDLING[idx] * upgradePower * LocalDB.getCarHandlingLv(_idx);
+			NitroTime = Global.CAR_NITRO_TIME[idx] * Global.START_CAR_PROP_RATE + Global.CAR_NITRO_TIME[idx] * upgradePower * LocalDB.getCarNitroLv(_idx);
+			Power = Global.CAR_FIREPOWER[idx] * Global.START_CAR_PROP_RATE + Global.CAR_FIREPOWER[idx] * upgradePower * LocalDB.getCarFirepowerLv(_idx);
 			// Init runs last because it fills the nitro tank from the NitroTime set above.
 			Init();
 		}
@@ -296,11 +296,11 @@ public class PlayerCar : Car
 		
 		if(value)
 		{
-			SoundManager.PlaySound(11, -1, true, 0);
+			SoundManager.PlaySound((int)Global.GAME_SOUND.run, -1, true, 0);
 		}
 		else
 		{
-			SoundManager.StopSound(11);
+			SoundManager.StopSound((int)Global.GAME_SOUND.run);
 		}
 	}
 	
@@ -348,7 +348,7 @@ public class PlayerCar : Car
 					
 					StartTracks(1, 2.1f);
 					
-					SoundManager.PlaySound(3, -1, false, 1);
+					SoundManager.PlaySound((int)Global.GAME_SOUND.turn, -1, false, 1);
 					
 					if (speedX <= -0.29f || speedX >= 0.29f)
 					{
@@ -378,7 +378,7 @@ public class PlayerCar : Car
 			StartHighSpeedTime = Time.realtimeSinceStartup;
 			// High speed tweens to twice the default speed over 0.5 s. The state lasts NitroTime
 			// seconds, counted from realtimeSinceStartup.
-			Go.to(this, 0.5f, new GoTweenConfig().floatProp("Speed", DefaultSpeed * 2));
+			Go.to(this, 0.5f, new GoTweenConfig().floatProp("Speed", DefaultSpeed * Global.HIGH_SPEED_RATE));
 			break;
 		default:
 			base.InitState(state);
@@ -497,14 +497,14 @@ public class PlayerCar : Car
 		// taking the fixed step as about 0.02 s.
 		if(Dis_L <= -1 )
 		{
-			SoundManager.PlaySound(2, -1, false, 0);
+			SoundManager.PlaySound((int)Global.GAME_SOUND.collision, -1, false, 0);
 			float percent = Random.Range(Time.fixedDeltaTime, 0.3f);
 			HP -= Mathf.Lerp(0, MaxHp, percent);	
 		}
 		
 		if (Dis_R >= 1)
 		{
-			SoundManager.PlaySound(2, -1, false, 0);
+			SoundManager.PlaySound((int)Global.GAME_SOUND.collision, -1, false, 0);
 			float percent = Random.Range(Time.fixedDeltaTime, 0.3f);
 			HP -= Mathf.Lerp(0, MaxHp, percent);
 		}
@@ -535,7 +535,7 @@ public class PlayerCar : Car
 				{
 					// Active NPC cars more than 160 units ahead of or behind the player are
 					// disposed.
-					if (Mathf.Abs( car.trans.position.z -trans.position.z ) > 160 )
+					if (Mathf.Abs( car.trans.position.z -trans.position.z ) > Global.NPC_DISPOSE_DIS )
 					{
 						car.Dispose();
 					}
@@ -558,7 +558,7 @@ public class PlayerCar : Car
 		{
 			// The level is recomputed at most every 10 s and rises by one for every 2000 distance
 			// units.
-			Global.SetGameLevel((int)(Global.DISTANCE/2000)+1);
+			Global.SetGameLevel((int)(Global.DISTANCE/Global.GAMELV_UP_DISTANCE)+1);
 			lastSetGameLevelTime = now;
 		}
 		
@@ -577,25 +577,25 @@ public class PlayerCar : Car
 		
 		// Distance achievements are checked in whole thousands of units.
 		int dis = (int)(Global.DISTANCE / 1000);
-		if (dis == Global.ACHIEVEMENT_NUM[16])
+		if (dis == Global.ACHIEVEMENT_NUM[Global.AT_5_KM])
 		{
-			if (LocalDB.IsAchievementNotReached(16))
+			if (LocalDB.IsAchievementNotReached(Global.AT_5_KM))
 			{
-				Facade.Instance.SendNotification(9, 16);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_5_KM);
 			}
 		}
-		else if (dis == Global.ACHIEVEMENT_NUM[17])
+		else if (dis == Global.ACHIEVEMENT_NUM[Global.AT_50_KM])
 		{
-			if (LocalDB.IsAchievementNotReached(17))
+			if (LocalDB.IsAchievementNotReached(Global.AT_50_KM))
 			{
-				Facade.Instance.SendNotification(9, 17);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_50_KM);
 			}
 		}
-		else if (dis == Global.ACHIEVEMENT_NUM[18])
+		else if (dis == Global.ACHIEVEMENT_NUM[Global.AT_200_KM])
 		{
-			if (LocalDB.IsAchievementNotReached(18))
+			if (LocalDB.IsAchievementNotReached(Global.AT_200_KM))
 			{
-				Facade.Instance.SendNotification(9, 18);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_200_KM);
 			}
 		}
 		
@@ -603,12 +603,12 @@ public class PlayerCar : Car
 		// Each whole thousand driven is added to the total once, when it is reached.
 		Global.TOTAL_DISTANCE += dis - countedKm;
 		countedKm = dis;
-		if (Global.TOTAL_DISTANCE == Global.ACHIEVEMENT_NUM[19])
+		if (Global.TOTAL_DISTANCE == Global.ACHIEVEMENT_NUM[Global.AT_GOD_DRIVER])
 		{
 			LocalDB.totalDrive = Global.TOTAL_DISTANCE	;
-			if (LocalDB.IsAchievementNotReached(19))
+			if (LocalDB.IsAchievementNotReached(Global.AT_GOD_DRIVER))
 			{
-				Facade.Instance.SendNotification(9, 19);
+				Facade.Instance.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_GOD_DRIVER);
 			}
 		}
 		
@@ -623,10 +623,10 @@ public class PlayerCar : Car
 		Go.killAllTweensWithTarget(this);
 		if (value)
 		{
-			if (LocalDB.GetFirst(3))
+			if (LocalDB.GetFirst(LocalDB.FIRST_USE_BRAKE))
 			{
-				Facade.Instance.SendNotification(34);
-				LocalDB.SetFirst(3);
+				Facade.Instance.SendNotification(Notifications.HIDE_HAND);
+				LocalDB.SetFirst(LocalDB.FIRST_USE_BRAKE);
 			}
 			Go.to(this, 1, new GoTweenConfig().floatProp("Speed", DefaultSpeed * 0.5f));
 		}
@@ -639,13 +639,12 @@ public class PlayerCar : Car
 	private void OnCollisionEnter(Collision info)
 	{
 		Collider collider = null;		
-		Vector3 point;
-		Vector3 tmpSpd = info.relativeVelocity;
-		float mt = tmpSpd.magnitude;
+		Vector3 normal;
+		float mt = info.relativeVelocity.magnitude;
 		foreach (ContactPoint cp in info.contacts)
 		{
 			collider = cp.otherCollider;
-			point = cp.normal;
+			normal = cp.normal;
 				
 			// Each collision is decided by its first box or mesh contact; the method returns right
 			// after handling it.
@@ -660,11 +659,11 @@ public class PlayerCar : Car
 					{
 						// Damage scales with how squarely the car hits along the road direction; a
 						// head-on normal of 1 gives ratio 20.
-						ratio = Mathf.Abs(point.z) * 20;
+						ratio = Mathf.Abs(normal.z) * 20;
 					}
 					else
 					{
-						ratio = Mathf.Abs(point.x) * 20;
+						ratio = Mathf.Abs(normal.x) * 20;
 					}
 					HP -= mt*1200* ratio;
 				}
@@ -700,7 +699,7 @@ public class PlayerCar : Car
 				
 				if (mt > 2.5f)
 				{
-					SoundManager.PlaySound(2);
+					SoundManager.PlaySound((int)Global.GAME_SOUND.collision);
 				}
 				return;			
 			}			
@@ -712,7 +711,7 @@ public class PlayerCar : Car
 				}
 				// The mesh collision only does damage when the contact normal leans mostly
 				// sideways or forward (above 0.7), so ground contact does nothing.
-				if (point.x >0.7f || point.x < -0.7f || point.z > 0.7f || point.z < -0.7f)
+				if (normal.x >0.7f || normal.x < -0.7f || normal.z > 0.7f || normal.z < -0.7f)
 				{
 					if (mt> 1)
 					{
@@ -720,7 +719,7 @@ public class PlayerCar : Car
 					}
 					if (mt > 2.5f)
 					{
-						SoundManager.PlaySound(2);
+						SoundManager.PlaySound((int)Global.GAME_SOUND.collision);
 					}
 				}
 				
@@ -872,41 +871,41 @@ public class PlayerCar : Car
 	
 	public void UseItem(int id)
 	{
-		int soundIndex = 6;
+		int soundIndex = (int)Global.GAME_SOUND.prop;
 		switch (id)
 		{
-		case 1:
+		case Global.ITEM_GOLD:
 			GetItemTimer = now;
 			GetItemFx.SetActive(true);
-			soundIndex = 4;
+			soundIndex = (int)Global.GAME_SOUND.coins;
 			GameUI.Instance.AddGold(10);
 			break;
-		case 7:
+		case Global.ITEM_LAND_MINE:
 			if (_state == Car.ST_NORMAL && !hasShield)
 			{
-				soundIndex = 14;
+				soundIndex = (int)Global.GAME_SOUND.bomb;
 				Random.seed ++;
 				// Mine damage is the base power times a random 0.8 to 1.2, times a factor that
 				// grows from 1 to 2 with the game level rate.
 				HP = _hp - Game.Instance.LANDMINE_POWER * (Random.Range(0.8f,1.2f)) *  Mathf.Lerp (1f, 2f, Global.GAME_LEVEL_RATE);//设置点*(随机范围为0.8~1.2)*(游戏程度的百分比float变化数值从1.0的攻击力变到2.0)
 			}
 			break;
-		case 8:
+		case Global.ITEM_STAR_BOMB:
 			if (_state == Car.ST_NORMAL && !hasShield)
 			{
-				soundIndex = 14;
+				soundIndex = (int)Global.GAME_SOUND.bomb;
 				HP = _hp - Game.Instance.STARBOMB_POWER * (Random.Range(0.8f,1.2f)) * Mathf.Lerp (1f, 2f, Global.GAME_LEVEL_RATE);//设置点*(随机范围为0.8~1.2)*(游戏程度的百分比float变化数值从1.0的攻击力变到2.0)
 			}
 			break;
 		
-		case 9:
-		case 10:
+		case Global.ITEM_BLOCK_LINE1:
+		case Global.ITEM_BLOCK_LINE2:
 			if (_state == Car.ST_NORMAL && !hasShield)
 			{
-				// Slip items switch to SCROLL so steering stops, slow the car to 40 to 80%, and go
-				// back to NORMAL when the tween finishes.
+				// Slip items switch to ST_HURT, slow the car to 40 to 80%, and go back to ST_NORMAL
+				// when the tween finishes.
 				state = Car.ST_HURT;
-				soundIndex = 13;
+				soundIndex = (int)Global.GAME_SOUND.electricity;
 				ShowBlueFire(Random.Range(1,4));
 				Go.to(this, 1, new GoTweenConfig().floatProp("Speed", DefaultSpeed * Random.Range(0.4f,0.8f)).onComplete(c => {
 					state = Car.ST_NORMAL;
@@ -914,39 +913,39 @@ public class PlayerCar : Car
 				HP = _hp - MaxHp * (Random.Range(0.05f, 0.15f));
 			}
 			break;
-		case 4:
+		case Global.ITEM_NITRO:
 			Nitro =  NitroTime;	
 			break;
-		case 0:
-			soundIndex = 12;
-			BulletNum += 100;
-			GameUI.Instance.ShowAddBullet(100);
+		case Global.ITEM_AMMOBOX:
+			soundIndex = (int)Global.GAME_SOUND.reload;
+			BulletNum += Global.AMMOBOX_ADD_NUM;
+			GameUI.Instance.ShowAddBullet(Global.AMMOBOX_ADD_NUM);
 			break;
-		case 2:			
+		case Global.ITEM_MEDICINE:			
 			ShowHeal();
 			break;
-		case 5:			
+		case Global.ITEM_SUPERNITRO:			
 			state = ST_HIGHSPEED;
 			break;
-		case 3:			
-			soundIndex = 12;
+		case Global.ITEM_MISSILE:			
+			soundIndex = (int)Global.GAME_SOUND.reload;
 			MissileNum++;
-			if (LocalDB.GetFirst(4))
+			if (LocalDB.GetFirst(LocalDB.FIRST_USE_MISSILE))
 			{
-				Facade.Instance.SendNotification(32, 4);
+				Facade.Instance.SendNotification(Notifications.SHOW_HAND, LocalDB.FIRST_USE_MISSILE);
 			}
 			break;
-		case 6:			
+		case Global.ITEM_GUEST:			
 			Global.hasGetGuest = true;
 			GameUI.Instance.ShowWarnning("You get a slot box.", Color.green);
 			break;
-		case 11:
-			soundIndex = 15;
+		case Global.ITEM_KMLINE:
+			soundIndex = (int)Global.GAME_SOUND.good;
 			ShowHeal(0.3f);
 			break;
 		}
 		
-		// Sound 6 plays for any id that does not set its own sound, including hazards blocked by a
+		// The prop sound plays for any id that does not set its own sound, including hazards blocked by a
 		// shield.
 		SoundManager.PlaySound(soundIndex);
 	}
@@ -1001,7 +1000,7 @@ public class PlayerCar : Car
 		base.On_MissileFire(obj);
 		Global.usedMissilesInARound ++;
 		MissileNum--;
-		SoundManager.PlaySound(9);
+		SoundManager.PlaySound((int)Global.GAME_SOUND.missile);
 		AutoLaunchMissile = false;
 	}
 
@@ -1127,7 +1126,7 @@ public class PlayerCar : Car
 		MissileNum = LocalDB.MissileNum;
 		Nitro = NitroTime;
 
-		Facade.Instance.SendNotification(28);
+		Facade.Instance.SendNotification(Notifications.HIDE_TIP);
 		state = ST_ENTRY;
 		_collider.enabled = true;
 		enabled = true;
@@ -1142,9 +1141,9 @@ public class PlayerCar : Car
 		LocalDB.totalDrive = Global.TOTAL_DISTANCE	;
 		LocalDB.driveInARound = (int)(Global.DISTANCE / 1000);
 		if (Tips.IsShow)
-			Facade.Instance.SendNotification(28);
-		Facade.Instance.SendNotification(34);
-		Facade.Instance.SendNotification(24);
+			Facade.Instance.SendNotification(Notifications.HIDE_TIP);
+		Facade.Instance.SendNotification(Notifications.HIDE_HAND);
+		Facade.Instance.SendNotification(Notifications.SHOW_REVIVE);
 	}
 	
 	public static PlayerCar CreateInstance(int idx)

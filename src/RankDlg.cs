@@ -45,7 +45,7 @@ public class RankDlg : BasePopupUI {
 	}
 	
 	private void OnClick() {
-		SoundManager.PlaySound(0, -1f, false, 0f);
+		SoundManager.PlaySound((int)Global.MAIN_MENU_SOUND.click, -1f, false, 0f);
 		if(UICamera.lastHit.collider.gameObject.name == "BackBtn") {
 			Facade.Instance.SendNotification(Notifications.HIDE_RANK);
 		}

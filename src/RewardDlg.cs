@@ -13,7 +13,7 @@ public class RewardDlg:BasePopupUI
     /// <summary>
     /// Maps the slot index to an item ID, so the slot's result must stay below 5 entries.
     /// </summary>
-    private readonly int[] itemIds = new int[] { 0, 2, 3, 4, 5 };
+    private readonly int[] itemIds = new int[] { Global.ITEM_AMMOBOX, Global.ITEM_MEDICINE, Global.ITEM_MISSILE, Global.ITEM_NITRO, Global.ITEM_SUPERNITRO };
     public IceSlot slotItem;
     private GameObject starExpo;
     int StopIdx;

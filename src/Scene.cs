@@ -85,8 +85,8 @@ public class Scene : MonoBehaviour {
         }
 
         turnRate = (0.02f + Global.GAME_LEVEL_RATE * 0.35f);
-        mineRate = (0.05f + Global.GAME_LEVEL_RATE * 0.35f);
-        tripRate = (0.035f + Global.GAME_LEVEL_RATE * 0.35f);
+        mineRate = (Global.GEN_MINE_RATE + Global.GAME_LEVEL_RATE * 0.35f);
+        tripRate = (Global.GEN_TRIP_RATE + Global.GAME_LEVEL_RATE * 0.35f);
 
         trans = transform;
         if (game == null) {
@@ -117,7 +117,7 @@ public class Scene : MonoBehaviour {
                 GenerateTraps();
             if(KMLine.CreateKMLine)
             {
-                CreateItem(11);
+                CreateItem(Global.ITEM_KMLINE);
             }
         }
 
@@ -237,8 +237,7 @@ public class Scene : MonoBehaviour {
         // Item 6 is chosen only when the whole-second remainder of real time modulo 60 is zero,
         // which is roughly one second per minute.
         if (!Global.hasGetGuest && (int)(Time.realtimeSinceStartup % 60f) == 0) {
-            Item item = game.GenerateItem(6);
-            AddItem(item);
+            AddItem(game.GenerateItem(Global.ITEM_GUEST));
         } else {
             AddItem(game.GenerateItem());
         }
@@ -248,7 +247,7 @@ public class Scene : MonoBehaviour {
         //雷爆
         float rnd = Random.Range(0, 1f);
         if (rnd < mineRate) {
-            CreateItem(7);
+            CreateItem(Global.ITEM_LAND_MINE);
         }
 
         // The seed is shifted by the previous roll so the next roll does not repeat the same
@@ -263,12 +262,12 @@ public class Scene : MonoBehaviour {
             // All three branches spawn item 9. Only the last branch (roll above 0.75) spawns two
             // batches.
             if (rnd <= 0.45f) {
-                CreateItem(9);
+                CreateItem(Global.ITEM_BLOCK_LINE1);
             } else if (rnd <= 0.75f) {
-                CreateItem(9);
+                CreateItem(Global.ITEM_BLOCK_LINE1);
             } else {
-                CreateItem(9);
-                CreateItem(9);
+                CreateItem(Global.ITEM_BLOCK_LINE1);
+                CreateItem(Global.ITEM_BLOCK_LINE1);
             }
         }
 
@@ -285,8 +284,8 @@ public class Scene : MonoBehaviour {
         Vector3 pos = Vector3.zero;
         pos.y = GEN_Y;
         switch (item.Type) {
-            case 1:
-                int cacheSize = game.ItemCacheSize[1];
+            case Global.ITEM_GOLD:
+                int cacheSize = game.ItemCacheSize[Global.ITEM_GOLD];
                 // The row length is taken from the upper half of the type-1 cache size, excluding
                 // the size itself. The first item sits at rowZ, and each extra item is placed 8
                 // units further along z.
@@ -307,12 +306,12 @@ public class Scene : MonoBehaviour {
                     item.transform.parent=(transform);
                     pos.x = rowX;
                     pos.y = GEN_Y;
-                    pos.z = rowZ + 8f * rowNum;
+                    pos.z = rowZ + Global.ITEM_SPACE_Z * rowNum;
                     item.SetPos(pos);
                 }
                 break;
 
-            case 7: //爆雷
+            case Global.ITEM_LAND_MINE: //爆雷
                 // Mines are kept at least one unit inside the segment's X bound on either side.
                 pos.x = Random.Range(1 - boundWidth, boundWidth-1);
                 Random.seed+=(int)pos.x;
@@ -322,13 +321,13 @@ public class Scene : MonoBehaviour {
 
                 item.SetPos(pos);
                 break;
-            case 9:
-            case 10: //地刺障碍物
+            case Global.ITEM_BLOCK_LINE1:
+            case Global.ITEM_BLOCK_LINE2: //地刺障碍物
                 pos.z = Random.Range(-HalfLength, HalfLength);
                 Random.seed+=(int)pos.z;
                 item.SetPos(pos);
                 break;
-            case 11: //kmline
+            case Global.ITEM_KMLINE: //kmline
                 item.SetPos(pos);
                 break;
             default:
@@ -508,7 +507,7 @@ public class Scene : MonoBehaviour {
     public static void FirstInit() {
         // A pool size of 5, 9 or 13 keys is chosen by system memory in MB. The smallest tier also
         // requires PF_LV to be 0.
-        if (SystemInfo.systemMemorySize < 256 && Global.PF_LV == 0) {
+        if (SystemInfo.systemMemorySize < 256 && Global.PF_LV == Global.PL_LOW) {
             CACHE_LEN = 5;
         } else if (SystemInfo.systemMemorySize < 512) {
             CACHE_LEN = 9;

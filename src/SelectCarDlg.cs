@@ -72,7 +72,7 @@ public class SelectCarDlg : BaseUI {
 		p.x -= 60;
 		p.y -= 50;
 		// Hand-pointer slot 5 is aimed just left of and below the upgrade button.
-		HandPointer.Positions[5] = p;
+		HandPointer.Positions[LocalDB.FIRST_USE_UPGRADE] = p;
 
 		p = freeOriginPosition;
 		p.x -= 350;
@@ -131,7 +131,7 @@ public class SelectCarDlg : BaseUI {
     {
 		var facade = Facade.Instance;		
 		
-        SoundManager.PlaySound(0);
+        SoundManager.PlaySound((int)Global.SELECT_CAR_SOUND.click);
         
         GameObject go = UICamera.lastHit.collider.gameObject;
         switch (go.name)
@@ -161,17 +161,17 @@ public class SelectCarDlg : BaseUI {
 					LocalDB.engine -= Global.CAR_ENGINE_NEEDS[selIdx - 1];
 					LocalDB.wheel -= Global.CAR_WHEEL_NEEDS[selIdx - 1];
 					
-					if(selIdx == Global.ACHIEVEMENT_NUM[11]) {
-						if(LocalDB.IsAchievementNotReached(11)) {
-							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 11);
+					if(selIdx == Global.ACHIEVEMENT_NUM[Global.AT_POLICE]) {
+						if(LocalDB.IsAchievementNotReached(Global.AT_POLICE)) {
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_POLICE);
 						}
-					} else if(selIdx == Global.ACHIEVEMENT_NUM[12]) {
-						if(LocalDB.IsAchievementNotReached(12)) {
-							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 12);
+					} else if(selIdx == Global.ACHIEVEMENT_NUM[Global.AT_HUMMER]) {
+						if(LocalDB.IsAchievementNotReached(Global.AT_HUMMER)) {
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_HUMMER);
 						}
-					} else if(selIdx == Global.ACHIEVEMENT_NUM[13]) {
-						if(LocalDB.IsAchievementNotReached(13)) {
-							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, 13);
+					} else if(selIdx == Global.ACHIEVEMENT_NUM[Global.AT_TRUCK]) {
+						if(LocalDB.IsAchievementNotReached(Global.AT_TRUCK)) {
+							facade.SendNotification(Notifications.SHOW_ACHIEVEMENT_POPUP, Global.AT_TRUCK);
 						}
 					}
 					
@@ -194,9 +194,9 @@ public class SelectCarDlg : BaseUI {
 				selectIdx ++;
                 break;
 			case "UpgradeBtn":
-				if(LocalDB.GetFirst ( 5 ))
+				if(LocalDB.GetFirst ( LocalDB.FIRST_USE_UPGRADE ))
 				{
-					LocalDB.SetFirst ( 5 );
+					LocalDB.SetFirst ( LocalDB.FIRST_USE_UPGRADE );
 				}
 				Facade.Instance.SendNotification(Notifications.HIDE_HAND);
 				ShowUpgrade(true);
@@ -268,15 +268,15 @@ public class SelectCarDlg : BaseUI {
 		get { return garage.idx; }
 		set {
 			// Wraps around the six cars: 0 becomes 6 and 7 becomes 1.
-			value = value < 1 ? 6 : value > 6 ? 1 : value;
+			value = value < 1 ? Global.MAX_CAR_NUM : value > Global.MAX_CAR_NUM ? 1 : value;
 			garage.idx = value;
 			bool locked = isLocked (value);
 			lockMask.active = locked;
 			if(!locked) {            
 				LocalDB.selectCar = value;
 				
-				if(LocalDB.GetFirst ( 5 ) || LocalDB.GetFirst ( 6 )) {
-					Facade.Instance.SendNotification(Notifications.SHOW_HAND, 5);
+				if(LocalDB.GetFirst ( LocalDB.FIRST_USE_UPGRADE ) || LocalDB.GetFirst ( LocalDB.FIRST_USE_UPGRADE_LIFE )) {
+					Facade.Instance.SendNotification(Notifications.SHOW_HAND, LocalDB.FIRST_USE_UPGRADE);
 				}
 			} else {
 				Facade.Instance.SendNotification(Notifications.HIDE_HAND);

@@ -41,21 +41,21 @@ public class SelectCarInfo : MonoBehaviour {
 		life.presetLv = LocalDB.getCarLifeLv(selectCar);
 		// Divisors scale stats to a 0..1 fill: life by 12000, handling by 30, nitro by 9,
 		// firepower by 160.
-		life.max = Global.CAR_LIFE[car] / 12000f;
+		life.max = Global.CAR_LIFE[car] / Global.MAX_CAR_LIFE;
 		// For example, a life of 6000 at level 2 gives (3000 + 1200) / 12000 = 0.35.
-		life.preSet = life.cur = (Global.CAR_LIFE[car] * .5f + Global.CAR_LIFE[car] * ratio * life.presetLv) / 12000f;
+		life.preSet = life.cur = (Global.CAR_LIFE[car] * Global.START_CAR_PROP_RATE + Global.CAR_LIFE[car] * ratio * life.presetLv) / Global.MAX_CAR_LIFE;
 		
 		handling.presetLv = LocalDB.getCarHandlingLv(selectCar);
-		handling.max = Global.CAR_HANDLING[car] / 30f;
-		handling.preSet = handling.cur = (Global.CAR_HANDLING[car] * .5f + Global.CAR_HANDLING[car] * ratio * handling.presetLv) / 30f;
+		handling.max = Global.CAR_HANDLING[car] / Global.MAX_CAR_HANDLING;
+		handling.preSet = handling.cur = (Global.CAR_HANDLING[car] * Global.START_CAR_PROP_RATE + Global.CAR_HANDLING[car] * ratio * handling.presetLv) / Global.MAX_CAR_HANDLING;
 		
 		nitro.presetLv = LocalDB.getCarNitroLv(selectCar);
-		nitro.max = Global.CAR_NITRO_TIME[car] / 9f;
-		nitro.preSet = nitro.cur = (Global.CAR_NITRO_TIME[car] * .5f + Global.CAR_NITRO_TIME[car] * ratio * nitro.presetLv) / 9f;
+		nitro.max = Global.CAR_NITRO_TIME[car] / Global.MAX_CAR_NITRO_TIME;
+		nitro.preSet = nitro.cur = (Global.CAR_NITRO_TIME[car] * Global.START_CAR_PROP_RATE + Global.CAR_NITRO_TIME[car] * ratio * nitro.presetLv) / Global.MAX_CAR_NITRO_TIME;
 		
 		firepower.presetLv = LocalDB.getCarFirepowerLv(selectCar);
-		firepower.max = Global.CAR_FIREPOWER[car] / 160f;
-		firepower.preSet = firepower.cur = (Global.CAR_FIREPOWER[car] * .5f + Global.CAR_FIREPOWER[car] * ratio * firepower.presetLv) / 160f;
+		firepower.max = Global.CAR_FIREPOWER[car] / Global.MAX_CAR_FIREPOWER;
+		firepower.preSet = firepower.cur = (Global.CAR_FIREPOWER[car] * Global.START_CAR_PROP_RATE + Global.CAR_FIREPOWER[car] * ratio * firepower.presetLv) / Global.MAX_CAR_FIREPOWER;
 		
 		if(LocalDB.isLocked(selectCar)) {
 			// A car that needs no engine or wheel parts shows no requirement panel.
@@ -76,7 +76,7 @@ public class SelectCarInfo : MonoBehaviour {
 	public int AddLifePreset(int selectCar) {
 		// At the level cap the bar is left unchanged and 6 is returned as the signal that it is
 		// maxed.
-		if(life.presetLv >= 5) {
+		if(life.presetLv >= Global.MAX_CAR_UPGRADE_LV) {
 			return 6;
 		}
 		
@@ -85,11 +85,11 @@ public class SelectCarInfo : MonoBehaviour {
 		float ratio = .1f;
 		
 		life.presetLv ++;
-		life.preSet = (Global.CAR_LIFE[car] * .5f + Global.CAR_LIFE[car] * ratio * life.presetLv) / 12000f;
+		life.preSet = (Global.CAR_LIFE[car] * Global.START_CAR_PROP_RATE + Global.CAR_LIFE[car] * ratio * life.presetLv) / Global.MAX_CAR_LIFE;
 		return life.presetLv;
 	}
 	public int AddHandlingPreset(int selectCar) {
-		if(handling.presetLv >= 5) {
+		if(handling.presetLv >= Global.MAX_CAR_UPGRADE_LV) {
 			return 6;
 		}
 		
@@ -98,11 +98,11 @@ public class SelectCarInfo : MonoBehaviour {
 		float ratio = .1f;
 		
 		handling.presetLv ++;
-		handling.preSet = (Global.CAR_HANDLING[car] * .5f + Global.CAR_HANDLING[car] * ratio * handling.presetLv) / 30f;
+		handling.preSet = (Global.CAR_HANDLING[car] * Global.START_CAR_PROP_RATE + Global.CAR_HANDLING[car] * ratio * handling.presetLv) / Global.MAX_CAR_HANDLING;
 		return handling.presetLv;
 	}
 	public int AddNitroPreset(int selectCar) {
-		if(nitro.presetLv >= 5) {
+		if(nitro.presetLv >= Global.MAX_CAR_UPGRADE_LV) {
 			return 6;
 		}
 		
@@ -112,11 +112,11 @@ public class SelectCarInfo : MonoBehaviour {
 		float ratio = .1f;
 		
 		nitro.presetLv ++;
-		nitro.preSet = (Global.CAR_NITRO_TIME[car] * .5f + Global.CAR_NITRO_TIME[car] * ratio * nitro.presetLv) / 9f;
+		nitro.preSet = (Global.CAR_NITRO_TIME[car] * Global.START_CAR_PROP_RATE + Global.CAR_NITRO_TIME[car] * ratio * nitro.presetLv) / Global.MAX_CAR_NITRO_TIME;
 		return nitro.presetLv;
 	}
 	public int AddFirepowerPreset(int selectCar) {
-		if(firepower.presetLv >= 5) {
+		if(firepower.presetLv >= Global.MAX_CAR_UPGRADE_LV) {
 			return 6;
 		}
 		
@@ -125,7 +125,7 @@ public class SelectCarInfo : MonoBehaviour {
 		float ratio = .1f;
 		
 		firepower.presetLv ++;
-		firepower.preSet = (Global.CAR_FIREPOWER[car] * .5f + Global.CAR_FIREPOWER[car] * ratio * firepower.presetLv) / 160f;
+		firepower.preSet = (Global.CAR_FIREPOWER[car] * Global.START_CAR_PROP_RATE + Global.CAR_FIREPOWER[car] * ratio * firepower.presetLv) / Global.MAX_CAR_FIREPOWER;
 		return firepower.presetLv;
 	}
 	
@@ -177,7 +177,7 @@ class PropBar
 	public int presetLv {
 		get { return _presetLv; }
 		// Clamped to 0..5, the range the Add*Preset methods assume.
-		set { _presetLv = value < 0 ? 0 : value > 5 ? 5 : value; }
+		set { _presetLv = value < 0 ? 0 : value > Global.MAX_CAR_UPGRADE_LV ? Global.MAX_CAR_UPGRADE_LV : value; }
 	}
 	
 }

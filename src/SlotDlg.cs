@@ -56,7 +56,7 @@ public class SlotDlg : BasePopupUI {
         this.onClose = onClose;
         LocalDB.gold -= Global.SHOP_SLOT_PRICE;
         LocalDB.save();
-        PopupText.Instance.Show("$-" + 1500, Color.red);
+        PopupText.Instance.Show("$-" + Global.SHOP_SLOT_PRICE, Color.red);
         Facade.Instance.SendNotification(Notifications.UPDATE_GOLD);
     }
 

@@ -90,21 +90,21 @@ public class UpgradeCarDlg : BaseUI {
                 break;
             case "FirepowerBtn":
                 firepowerLv = panel.AddFirepowerPreset(LocalDB.selectCar);
-                if (firepowerLv <= 5) {
+                if (firepowerLv <= Global.MAX_CAR_UPGRADE_LV) {
                     price += banner.firepowerPrice;
                     priceLabel.text = price.ToString();
                 }
                 break;
             case "HandlingBtn":
                 handlingLv = panel.AddHandlingPreset(LocalDB.selectCar);
-                if (handlingLv <= 5) {
+                if (handlingLv <= Global.MAX_CAR_UPGRADE_LV) {
                     price += banner.handlingPrice;
                     priceLabel.text = price.ToString();
                 }
                 break;
             case "LifeBtn":
                 lifeLv = panel.AddLifePreset(LocalDB.selectCar);
-                if (lifeLv <= 5) {
+                if (lifeLv <= Global.MAX_CAR_UPGRADE_LV) {
                     price += banner.lifePrice;
                     priceLabel.text = price.ToString();
                 }
@@ -115,7 +115,7 @@ public class UpgradeCarDlg : BaseUI {
                 break;
             case "NitroBtn":
                 nitroLv = panel.AddNitroPreset(LocalDB.selectCar);
-                if (nitroLv <= 5) {
+                if (nitroLv <= Global.MAX_CAR_UPGRADE_LV) {
                     price += banner.nitroPrice;
                     priceLabel.text = price.ToString();
                 }
@@ -150,8 +150,7 @@ public class UpgradeCarDlg : BaseUI {
             });
 
         bottom.localPositionTo(0.3f, Vector3.zero).setOnCompleteHandler(c => {
-            Vector3 vector = priceLabel.transform.position;
-            HandPointer.Positions[7] = vector;
+            HandPointer.Positions[LocalDB.FIRST_USE_UPGRADE_CONFIRM] = priceLabel.transform.position;
         });
 
         base.Show();

@@ -415,8 +415,8 @@ public class GameLevelTests
 	public void KillsRevivesDistanceAndGoldRaiseTheirAchievements()
 	{
 		PlayerCar car = Start();
-		foreach (int a in new[] { 0, 7, 14, 16 })
-			LocalDB.setAchievementValid(a, 0);
+		foreach (int a in new[] { Global.AT_FIRST_BLOOD, Global.AT_FIRST_REVIVE, Global.AT_WEALTHY, Global.AT_5_KM })
+			LocalDB.setAchievementValid(a, Global.ACHIEVEMENT_NOT_REACHED);
 		C("wait 1");
 		var steps = new (int idx, Action act)[] {
 			(Global.AT_FIRST_BLOOD, () => NpcCar.ActiveCars.Values.First().HP = 0),

@@ -51,7 +51,7 @@ namespace UnityEngine {
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
-	/// <summary>Log lines go to standard output (looked up at each call); warnings and errors to standard error.</summary>
+	/// <summary>Log lines go to standard output (looked up at each call); errors to standard error.</summary>
 	public static class Debug {
 		public static void Log(object message) { Console.Out.WriteLine(message == null ? "Null" : message.ToString()); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
